@@ -1,0 +1,130 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+
+public class Dwarf : HeroAI
+{
+    [Header("Dwarf")]
+    public Transform MaceTransform;
+    public Transform JumpTransform;
+    public float SlideDistance;
+
+
+    public override void InitUnit(Unit unitModel)
+    {
+        // Index 0 is created before base init so the base can fill the normal attack hit; strong
+        // and ultimate hits follow at 1 and 2.
+        HeroHits = new List<Hit>
+        {
+            new Hit()
+        };
+        base.InitUnit(unitModel);
+
+        HeroHits.Add(new Hit
+        {
+            Damage = unitData.Damage * StrongAttackData.Damage
+        });
+        HeroHits.Add(new Hit
+        {
+            Damage = unitData.Damage * UltimateAttackData.Damage / 3,
+            hitTarget = Hit.HitTarget.Areal
+        });
+    }
+
+    #region attack
+
+    public override void Attack(HeroAI target)
+    {
+        base.Attack(target);
+        var s = TeamID == 1 ? -1 : 1;
+        // The jump point sits 5 units from the target on the side facing this hero's team.
+        JumpTransform.transform.position = CurrentTarget.transform.position - Vector3.left * 5 * s;
+    }
+
+
+
+    #endregion
+
+    #region strong attack
+
+    public override void StrongAttack()
+    {
+        base.StrongAttack();
+
+        SetTopSorting();
+
+        inAction = true;
+        animator.Play("Attack_2");
+
+        if (onStrongAttack != null)
+        {
+            audioSource.PlayOneShot(onStrongAttack);
+        }
+
+        CurrentTarget = BattleController.Instance.GetRandomTarget(TeamID);
+
+        MaceTransform.position = CurrentTarget.transform.position + Vector3.up * 3;
+
+        var p = CurrentTarget.transform.position - transform.position;
+        // A target closer than 2 units keeps only the vertical offset; otherwise the jump lands 10
+        // units short of the target.
+        if (p.magnitude < 2)
+        {
+            p.x = 0;
+        }
+        else
+        {
+            p = CurrentTarget.transform.position - Vector3.left * 10 * invSign;
+        }
+
+        JumpTransform.transform.position = p;
+    }
+
+
+    #endregion
+
+    #region ulti
+
+    public void DoArealWaveDamage(float hitID)
+    {
+        Debug.Log(hitID);
+        // hitID arrives as a float and is truncated to pick a HeroHits index.
+        var ha = HeroHits[(int)hitID];
+        var t = BattleController.Instance.GetTeam(TeamID, true);
+        List<HeroAI> targets = t.teamHeroes;
+        Hit h = ha;
+        // If Hit is a reference type, h and ha are the same object, so halving here also halves
+        // the main target's hit.
+        h.Damage = h.Damage / 2;
+        if (CurrentTarget != null)
+        {
+            CurrentTarget.ProcessHit(this, ha, DamageType);
+        }
+        foreach (var s in targets)
+        {
+            // This compares against CurrentTarget's id, so CurrentTarget must not be null once any
+            // target is found.
+            if (s != null && s.GetInstanceID() != CurrentTarget.GetInstanceID())
+            {
+                s.ProcessHit(this, h, DamageType);
+            }
+        }
+    }
+
+
+    public override void UltimateAttack()
+    {
+        base.UltimateAttack();
+
+        SetTopSorting();
+        
+        inAction = true;
+        animator.Play("Attack_3");
+        CurrentTarget = BattleController.Instance.GetRandomTarget(TeamID);
+        JumpTransform.transform.position = LevelInfo.Instance.GetStageRootPos(BattleController.Instance.CurrentStage - 1);
+        // The mace starts 21 units behind the random target and 3 units up.
+        MaceTransform.position = CurrentTarget.transform.position - Vector3.left * 21 * invSign + Vector3.up * 3;
+    }
+
+    #endregion
+}

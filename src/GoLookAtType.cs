@@ -1,0 +1,9 @@
+/// <summary>
+/// Selects what to face: nothing, the next path node, or a target transform.
+/// </summary>
+public enum GoLookAtType
+{
+	None,
+	NextPathNode,
+	TargetTransform
+}

@@ -1,0 +1,15 @@
+/*
+ * Stat id with a display name and description.
+ */
+using System;
+
+namespace StaticClasses
+{
+    [Serializable]
+    public struct Stat
+    {
+        public int id;
+        public string name;
+        public string description;
+    }
+}

@@ -1,0 +1,15 @@
+/*
+ * Unit stat id with a display name and description.
+ */
+using System;
+
+namespace StaticClasses
+{
+    [Serializable]
+    public struct UnitStat
+    {
+        public int id;
+        public string name;
+        public string description;
+    }
+}
