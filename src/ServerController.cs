@@ -8,7 +8,7 @@ public class ServerController : MonoBehaviour {
 
     public string CurServer {
         get {
-            return DEV_SERVER_IP;
+            return Environment.GetEnvironmentVariable ("GAME_SERVER") ?? DEV_SERVER_IP;
         }
     }
 
@@ -1162,7 +1162,7 @@ public class ServerController : MonoBehaviour {
         bool success = false;
         loadIndicator.MiniLoadIco (true);
         while (!success) {
-            var request = new WWW (DEV_SERVER_IP, m.Form);
+            var request = new WWW (CurServer, m.Form);
             yield return request;
             LogController.Log (string.Format ("{0}\n{1}\n{2}", m.CurCommand, m.requestText, request.text), LogController.LogType.Info);
 
