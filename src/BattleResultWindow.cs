@@ -29,7 +29,7 @@ public class BattleResultWindow : MonoBehaviour
 
     void SetWinLooseState(bool winBattle)
     {
-        SoundManager.THIS.Get.PlayEffect(winBattle ? SoundEffect.Type.WinBattle : SoundEffect.Type.LooseBattle);
+        SoundManager.THIS.Get.PlayEffect(winBattle ? SoundEffect.Type.Victory : SoundEffect.Type.Defeat);
         winloosePanels[0].SetActive(!winBattle);
         winloosePanels[1].SetActive(winBattle);
     }

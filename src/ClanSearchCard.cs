@@ -44,6 +44,6 @@ public class ClanSearchCard : MonoBehaviour
     {
         // Join is offered only for OPEN or INVITE_ONLY clans and only when the player has no clan
         // yet.
-        ClanSearchWindow.OnSearchCardPress(GetComponent<RectTransform>(), ((clan.joinType == JoinType.INVITE_ONLY || clan.joinType == JoinType.OPEN) && (ClanController.Instance.Get.userClan == null)), clan);
+        ClanSearchWindow.OnSearchCardPress(GetComponent<RectTransform>(), ((clan.joinType == JoinType.INVITE || clan.joinType == JoinType.OPEN) && (ClanController.Instance.Get.userClan == null)), clan);
     }
 }

@@ -954,7 +954,7 @@ public class HeroAI : MonoBehaviour
 
 	public virtual void UltimateAttack()
 	{
-		List<HeroAI> teamHeroes = BattleController.Instance.GetTeam(TeamID, toEnemy: false).teamHeroes;
+		List<HeroAI> teamHeroes = BattleController.Instance.GetTeam(TeamID, isInverseTeam: false).teamHeroes;
 		BattleController.Instance.AttackHighlight = true;
 		AttackHighlight = true;
 		UnitPanel.Instance.UpdateCardStat(this);

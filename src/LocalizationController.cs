@@ -96,7 +96,7 @@ public class LocalizationController : MonoBehaviour, IObservable {
     /// return localization text by key
     /// returns key if no localization found
     /// </summary>
-    public string GetText(string key, TextDecorator.TextMods[] modifications = null) {
+    public string GetText(string key, params TextDecorator.TextMods[] modifications) {
         // A missing key falls back to the key itself, so untranslated labels show their key
         // instead of failing.
         string text = localization.ContainsKey(key) ? localization[key] : key;

@@ -42,7 +42,7 @@ public class StatInfoPanel : MonoBehaviour
         // 12.
         if (hit.damage > 0)
         {
-            CreateStat((damageType == HeroAI.HeroDamageType.Physical) ? StatType.PhysicalDamge : StatType.MagicalDamage, (int)hit.damage, pos);
+            CreateStat((damageType == HeroAI.HeroDamageType.Physical) ? StatType.PhysicalDamge : StatType.MagicDamage, (int)hit.damage, pos);
             yield return new WaitForSeconds(0.35f);
         }
         if (hit.heal > 0)

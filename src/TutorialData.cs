@@ -2,9 +2,9 @@ using ServerResponces;
 
 public class TutorialData
 {
-    private Tutorial[] userTutorials;
+    private UserTutorial[] userTutorials;
 
-    public void UpdateTutors(Tutorial[] userTutorials)
+    public void UpdateTutors(UserTutorial[] userTutorials)
     {
         this.userTutorials = userTutorials;
     }

@@ -1,6 +1,6 @@
 /// <summary>
 /// Identifies each game window; the trailing markers label every tenth value, and the list ends
-/// with STORY_LYNE at 38.
+/// with ARENA_PANEL at 39.
 /// </summary>
 public enum WindowNames
 {
@@ -46,5 +46,6 @@ public enum WindowNames
     /// Adding a member at the end keeps the earlier values fixed; inserting one anywhere else
     /// shifts every later value and the markers.
     /// </summary>
-    STORY_LYNE
+    STORY_LYNE,
+    ARENA_PANEL
 } 

@@ -1,5 +1,5 @@
 /*
- * Text transforms: upper case, with a capital, or with a colon.
+ * Text transforms: upper case, with a capital, with a colon, or only the first word.
  */
 namespace TextDecorator
 {
@@ -7,6 +7,7 @@ namespace TextDecorator
   {
     TO_UPPER = 0,
     WITH_CAPITAL,
-    WITH_COLON
+    WITH_COLON,
+    FIRST_WORD
   }
 }

@@ -89,7 +89,7 @@ namespace UnityEngine
             AnimatorState s;
             if (runtimeAnimatorController == null || !runtimeAnimatorController.states.TryGetValue(stateName, out s))
                 return;
-            if (s == state && pending == null && float.IsNegativeInfinity(normalizedTime))
+            if (state != null && s.name == state.name && pending == null && float.IsNegativeInfinity(normalizedTime))
                 return;
             pending = s;
             pendingTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
@@ -97,7 +97,7 @@ namespace UnityEngine
 
         internal override void EngineUpdate()
         {
-            if (state == null && pending == null && runtimeAnimatorController != null)
+            if (state == null && pending == null && runtimeAnimatorController?.defaultState != null)
                 Go(runtimeAnimatorController.defaultState, 0f);
             if (pending != null)
             {
@@ -135,7 +135,7 @@ namespace UnityEngine
                     ParameterInfo[] ps = m.GetParameters();
                     Type p = ps.Length == 0 ? null : ps[0].ParameterType;
                     object arg = p == typeof(float) ? e.floatParameter : p == typeof(int) ? e.intParameter : p == typeof(string) ? e.stringParameter : p == typeof(AnimationEvent) ? e : null;
-                    object r = m.Invoke(mb, p == null ? null : new[] { arg });
+                    object r = Engine.Call(mb, m, p == null ? null : new[] { arg });
                     if (r is IEnumerator routine)
                         mb.StartCoroutine(routine);
                     found = true;

@@ -56,7 +56,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, OutQuad }
+    public enum Ease { Linear, OutQuad }
 
     public enum RotateMode { Fast, FastBeyond360 }
 

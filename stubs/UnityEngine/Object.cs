@@ -74,9 +74,9 @@ namespace UnityEngine
                 Engine.SetTree(go, SceneManagement.SceneManager.dontDestroy, false);
         }
 
-        public static T FindObjectOfType<T>() where T : Object
+        public static T FindObjectOfType<T>(bool includeInactive = false) where T : Object
         {
-            return (T)Engine.Find(typeof(T), false);
+            return (T)Engine.Find(typeof(T), includeInactive);
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object

@@ -1,0 +1,12 @@
+namespace ServerRequests
+{
+    /// <summary>
+    /// The player's registered raids (the static raid entry of each); null when there is none,
+    /// and cleared once the raid is finished.
+    /// </summary>
+    public class RaidData
+    {
+        public StaticClasses.Raid personalRaid;
+        public StaticClasses.Raid clanRaid;
+    }
+}

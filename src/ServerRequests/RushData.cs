@@ -1,0 +1,10 @@
+namespace ServerRequests
+{
+    /// <summary>
+    /// The player's rush state.
+    /// </summary>
+    public class RushData
+    {
+        public int attackerRating;
+    }
+}
