@@ -35,7 +35,7 @@ public class AllLeaguesScript : MonoBehaviour
     {
         division.text = LeagueController.DivisionToString(PlayerData.Instance.leagueDivision);
 
-        curDivMaxReward.text = StaticData.Instance.Get.GetLeague(PlayerData.Instance.leagueDivision).tourn_win_1_gold.ToString();
+        curDivMaxReward.text = StaticData.Instance.Get.GetLeague(PlayerData.Instance.leagueDivision - 1).tourn_win_1_gold.ToString();
 
         // Both are converted to 0-based to index leagueInfos and divisionsIco.
         int currentLeague = LeagueController.DivisionToLeague(PlayerData.Instance.leagueDivision) - 1;

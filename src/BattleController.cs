@@ -276,6 +276,7 @@ public class BattleController : MonoBehaviour
         // fields are still at their default value here.
         enemyTeamData.teamCounter.Initialize(myTeamData.Count, Team2Reinforcement);
 
+        CurrentBattleType = SceneController.Instance.CurBattleData.IsPVP ? BattleMatchType.PvP : BattleMatchType.PvE;
         BattleInterface.Instance.Initialize(CurrentBattleType);
     }
 

@@ -83,8 +83,8 @@ public class ChatServiceMessagesTab : MonoBehaviour
         ServerController.Instance.Get.GetChatServiceMessages(true);
         ServerController.Instance.Get.GetChatServiceMessages(false);
 
-        // The loop ends once either half has arrived, not both; a missing half shows as empty.
-        while(!invites.IsUpdated && !requests.IsUpdated)
+        // The loop ends once both halves have arrived.
+        while(!invites.IsUpdated || !requests.IsUpdated)
         {
             yield return null;
         }

@@ -73,7 +73,7 @@ public class Cowboy : HeroAI {
     void BulletStorm()
     {
         UltimateBulletStorm.SetActive(true);
-        UltimateBulletStorm.transform.localPosition = LevelInfo.Instance.GetTeamCenter(Sign, BattleController.Instance.CurrentStage);
+        UltimateBulletStorm.transform.localPosition = LevelInfo.Instance.GetTeamCenter(Sign, BattleController.Instance.CurrentStage - 1);
         // Team 1 fires with no turn; the other team is turned 180 degrees about y so the storm
         // faces the opposite side.
         float rot = TeamID == 1 ? 0 : 180;

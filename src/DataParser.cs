@@ -19,13 +19,6 @@ public class DataParser : MonoBehaviour
     /// </summary>
     private ServerResponces.UserQuest[] userQuests;
 
-    /// <summary>
-    /// The members of the player's personal [0] and clan [1] raid, and the opened science upgrades
-    /// by ScienceData.ScienceType, as last received.
-    /// </summary>
-    public ServerResponces.RaidMember[][] raidMembers = new ServerResponces.RaidMember[2][];
-    public ServerResponces.UserScience[][] sciences = new ServerResponces.UserScience[3][];
-
     private static PlayerData Player { get { return PlayerData.Instance; } }
 
     private static bool IsTrue(JSONNode js)
@@ -348,7 +341,10 @@ public class DataParser : MonoBehaviour
         var members = new ServerResponces.RaidMember[js.Count];
         for (int i = 0; i < members.Length; i++)
             members[i].id = js[i]["id"].AsInt;
-        raidMembers[isClan ? 1 : 0] = members;
+        if (isClan)
+            Player.raidData.clanMembers = members;
+        else
+            Player.raidData.personalMembers = members;
     }
 
     public void ParseScience(JSONNode js, ScienceData.ScienceType type)
@@ -362,7 +358,7 @@ public class DataParser : MonoBehaviour
                 upgrade_id = js[i]["upgrade_id"].AsInt, is_active = IsTrue(js[i]["is_active"])
             };
         }
-        this.sciences[(int)type] = sciences;
+        Player.scienceData.sciences[(int)type] = sciences;
     }
     #endregion
 

@@ -931,7 +931,7 @@ public class HeroAI : MonoBehaviour
 			BattleController.Instance.InstantiateGravestone(TeamID, GridIndex, WidthX, base.transform.position, new Sorting("Foreground", sortingOrder));
 		}
 		// The invoked name must match a method on this component.
-		Invoke("DeactivateDeadBody", 2f);
+		Invoke("DeactivateBody", 2f);
 	}
 
 	public void DeactivateBody()

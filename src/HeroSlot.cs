@@ -17,7 +17,7 @@ public class HeroSlot : MonoBehaviour {
 
     [SerializeField] private RectTransform contextTarget;
 
-    private HeroContextMenu contextMenu;
+    [SerializeField] private HeroContextMenu contextMenu;
 
     /// <summary>
     /// Holds the unit from the last UpdateSlot call, and Pressed opens the profile for exactly that
@@ -42,6 +42,10 @@ public class HeroSlot : MonoBehaviour {
 
     public void Pressed() {
        UIController.Instance.Get.OpenUnitProfile(curUnit);
+    }
+
+    public void ShowContextMenu() {
+        contextMenu.SetPanel(contextTarget, curUnit);
     }
 
 

@@ -77,7 +77,7 @@ public class SceneController : MonoBehaviour
                 break;
             case BattleType.RAID_PERSONAL:
             case BattleType.RAID_CLAN:
-                ServerController.Instance.Get.RaidFinish(1000, false);
+                ServerController.Instance.Get.RaidFinish(1000, CurBattleData.BattleType == BattleType.RAID_CLAN);
                 break;
             case BattleType.RUSH:
                 ServerController.Instance.Get.RushFightFinish(PlayerData.Instance.otherUser.userData.ID, (int)BattleType.RUSH, battleResult.result);

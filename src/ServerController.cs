@@ -459,6 +459,7 @@ public class ServerController : MonoBehaviour {
         if (!CheckError (msg)) {
             var js = SimpleJSON.JSONNode.Parse (msg);
             dataParser.ParsePlayerData (js["user_model"]);
+            dataParser.ParseOtherUser (js["opponent_model"]);
             PlayerData.Instance.CacheResources ();
             OnBattleStart?.Invoke (IsClanRaidCB (command) ? BattleType.CLAN_RAID : BattleType.PERSONAL_RAID);
         }

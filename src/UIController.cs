@@ -134,6 +134,7 @@ public class UIController : MonoBehaviour
     
     void Update()
     {
+        ShowFPS();
     }
 
     /// <summary>

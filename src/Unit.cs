@@ -52,7 +52,7 @@ public class Unit : IComparable<Unit>
     /// </summary>
     public string UnitDMGTypeName
     {
-        get { return LocalizationController.Instance.GetText("N_DMGType" + (int)(Static.primary_stat_id - 1 == (int)UnitStatIDs.INT ? HeroAI.HeroDamageType.Magical : HeroAI.HeroDamageType.Physical)); }
+        get { return LocalizationController.Instance.GetText("N_DmgType" + (int)(Static.primary_stat_id - 1 == (int)UnitStatIDs.INT ? HeroAI.HeroDamageType.Magical : HeroAI.HeroDamageType.Physical)); }
     }
 
     public Skills UnitSkill { get { return StaticData.Instance.Get.GetUnitSkill(unitID); } }

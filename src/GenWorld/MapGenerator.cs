@@ -3,15 +3,12 @@ using UnityEngine;
 
 namespace GenWorld
 {
-    /// <summary>
-    /// Builds the global map from the city markers placed under citiesRoot: registers them with
-    /// MapData, surrounds them with water and coast and limits the map camera to them. The map lies
-    /// in the x/z plane; the bounds Rect holds x = xMin, y = zMax, width = xMax, height = zMin, as
-    /// WaterCoastController and CamerasController read it.
-    /// </summary>
+    // Registers the city markers under citiesRoot with MapData, lays water around them and bounds the map camera.
+    // Bounds as WaterCoastController and CamerasController read them: x = xMin, y = zMax, width = xMax, height = zMin.
     public class MapGenerator : MonoBehaviour
     {
         [SerializeField] private Transform citiesRoot;
+        [SerializeField] private MapData mapData;
         [SerializeField] private WaterCoastController waterCoast;
         [SerializeField] private float margin;
 
@@ -28,7 +25,7 @@ namespace GenWorld
                 bounds.height = Mathf.Min(bounds.height, pos.z - margin);
                 bounds.y = Mathf.Max(bounds.y, pos.z + margin);
             }
-            MapData.Instance.Get.InitMap(cities);
+            mapData.InitMap(cities);
             waterCoast.InitWater(bounds);
             CamerasController.Instance.SetMapBounds(bounds);
         }

@@ -712,8 +712,7 @@ namespace GameServer
             var res = T("storyline").SelectMany(s => A(s, "results")).FirstOrDefault(r => I(r, "id") == q.I("storyline_result_id"));
             Need(res != null, "218");
             Reward(p, res, "reward_");
-            if (I(res, "opening_storyline_id") > 0)
-                p.Story = I(res, "opening_storyline_id");
+            p.Story = I(res, "opening_storyline_id");
             return new JsonObject { ["user_model"] = UserModel(p), ["storyline"] = Story(p) };
         }
         #endregion

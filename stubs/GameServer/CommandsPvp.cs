@@ -26,7 +26,7 @@ namespace GameServer
                 commands[kind + "list"] = q => RaidList(q, clan);
                 commands[kind + "register"] = q => RaidRegister(q, clan);
                 commands[kind + "start"] = q => RaidStart(q, clan);
-                commands[kind + "finish"] = RaidFinish;
+                commands[kind + "finish"] = q => RaidFinish(q, clan);
             }
             commands["clan_war_update"] = q => ClanWarReply(q.P);
             commands["clan_war_join"] = ClanWarJoin;
@@ -312,15 +312,14 @@ namespace GameServer
         {
             var r = RaidOf(q.P, clan);
             Need(r != null && r.Members.Contains(q.P.Id));
-            q.P.LastRaidClan = clan;
-            return UserReply(q.P);
+            var o = UserReply(q.P);
+            o["opponent_model"] = OtherUser(Players[r.RaidId]);
+            return o;
         }
 
-        /// <summary>The client always sends raid_personal_finish, so the raid last started is the one finished.</summary>
-        JsonObject RaidFinish(Req q)
+        JsonObject RaidFinish(Req q, bool clan)
         {
             var p = q.P;
-            bool clan = p.LastRaidClan;
             var r = RaidOf(p, clan);
             Need(r != null && r.Members.Contains(p.Id));
             int hp = q.I("hp");

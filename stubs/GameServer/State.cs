@@ -26,7 +26,6 @@ namespace GameServer
         public List<UserScience> Science = new List<UserScience>();
         public Dictionary<int, int> Counters = new Dictionary<int, int>();
         public Raid PersonalRaid;
-        public bool LastRaidClan;
         public Tournament Tournament;
         public int PvpOpponent, RushOpponent, RushGoldAvailable;
         public int[] RushRatings = new int[4];

@@ -649,6 +649,12 @@ namespace UnityEngine
                 }
                 else if (depth < 7 && IsGameClass(v.GetType()))
                     Fill(v, owner, prefab, depth + 1);
+                else if (depth < 7 && f.FieldType.IsValueType && !f.FieldType.IsPrimitive && !f.FieldType.IsEnum && f.FieldType.Assembly != engineAsm)
+                {
+                    // A [Serializable] struct of the game: its fields are filled in the boxed copy, which is stored back.
+                    Fill(v, owner, prefab, depth + 1);
+                    f.SetValue(target, v);
+                }
             }
         }
 

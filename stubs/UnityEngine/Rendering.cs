@@ -1,4 +1,4 @@
-// Stand-in for Unity's rendering, audio and small engine types: they keep their values and draw or play nothing.
+// Stand-in for Unity's rendering, audio and small engine types: they keep their values and draw nothing; audio sources keep what they play.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -96,9 +96,12 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public AudioClip clip { get; set; }
 
-        public void Play() { }
+        // Stand-in: every clip played here, in order, with the volume it plays at.
+        public readonly List<(AudioClip clip, float volume)> Played = new List<(AudioClip clip, float volume)>();
 
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+        public void Play() { Played.Add((clip, volume)); }
+
+        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { Played.Add((clip, volume * volumeScale)); }
     }
 }
