@@ -272,9 +272,8 @@ public class BattleController : MonoBehaviour
         UpdateFocusBar();
 
         myTeamData.teamCounter.Initialize(myTeamData.Count, Team1Reinforcement);
-        // Both counters are initialised with the player's team count, and both reinforcement
-        // fields are still at their default value here.
-        enemyTeamData.teamCounter.Initialize(myTeamData.Count, Team2Reinforcement);
+        // Both reinforcement fields are still at their default value here.
+        enemyTeamData.teamCounter.Initialize(enemyTeamData.Count, Team2Reinforcement);
 
         CurrentBattleType = SceneController.Instance.CurBattleData.IsPVP ? BattleMatchType.PvP : BattleMatchType.PvE;
         BattleInterface.Instance.Initialize(CurrentBattleType);

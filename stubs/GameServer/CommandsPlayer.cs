@@ -505,7 +505,7 @@ namespace GameServer
             int type = I(City(uc.CityId), "type");
             Need(p.Buildings.Count(x => x.UserCityId == uc.Id) < (type <= 3 ? 1 : type <= 5 ? 2 : 3));
             int owned = p.Buildings.Count(x => x.BuildingId == id);
-            var price = A(b, "price").FirstOrDefault(x => I(x, "count") == owned + 1) ?? A(b, "price").LastOrDefault();
+            var price = A(b, "price").FirstOrDefault(x => I(x, "count") == owned) ?? A(b, "price").LastOrDefault();
             Pay(p, I(price, "condition_gold"), I(price, "condition_gems"));
             p.Buildings.Add(new UserBuilding { BuildingId = id, UserCityId = uc.Id, CityId = uc.CityId });
             p.MagicDust += I(b, "reward_magic_dust");

@@ -308,6 +308,7 @@ namespace GameServer
             return o;
         }
 
+        /// <summary>The raid is fought against its guard: the opponent player whose id is the static raid's.</summary>
         JsonObject RaidStart(Req q, bool clan)
         {
             var r = RaidOf(q.P, clan);

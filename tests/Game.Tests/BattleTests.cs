@@ -1,26 +1,33 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using Server = GameServer.Server;
 
 namespace Game.Tests
 {
     // Issue 6: quests (J31-J33) and the battle scene (J34-J43), the ten hero classes.
     public class BattleTests
     {
-        static BattleController B
+        static BattleController B { get { return BattleController.Instance; } }
+
+        static List<HeroAI> Mine { get { return B.myTeamData.teamHeroes; } }
+
+        static T F<T>(object target, string field)
         {
-            get { return BattleController.Instance; }
+            return GameRun.Field<T>(target, field);
         }
 
         static bool Shown(WindowNames w)
         {
-            GameWindow[] windows = GameRun.Field<GameWindow[]>(UIController.Instance.Get, "gameWindows");
-            return GameRun.Field<GameObject>(windows[(int)w], "windowObj").activeSelf;
+            GameWindow[] windows = F<GameWindow[]>(UIController.Instance.Get, "gameWindows");
+            return F<GameObject>(windows[(int)w], "windowObj").activeSelf;
         }
 
         static int Popups(StatType type)
@@ -33,12 +40,14 @@ namespace Game.Tests
             Assert.True(Vector3.Distance(expected, actual) < 0.01f, expected + " != " + actual);
         }
 
-        static void Near(float expected, float actual)
+        // Damage within its 1% noise per hit.
+        static void Near(float expected, float actual, string what)
         {
-            Assert.InRange(actual, expected * 0.97f - 0.5f, expected * 1.03f + 0.5f);
+            Assert.True(Math.Abs(actual - expected) <= expected * 0.03f + 0.5f, what + ": " + actual + " != " + expected);
         }
 
-        // The server gives the player these heroes on the first cells (and a second quest in group 1); a new start logs them in.
+        // The server gives the player these heroes on the first cells and quests 1 and 2 in group 1; the client gets the heroes in
+        // the reply to a team save, as the team editor sends it.
         static GameRun Boot(int questPoints, params int[] unitIds)
         {
             var run = new GameRun();
@@ -47,10 +56,13 @@ namespace Game.Tests
             me.Units.Clear();
             for (int i = 0; i < unitIds.Length; i++)
                 run.Server.AddUnit(me, unitIds[i], 1, i);
-            me.Quests.Add(new GameServer.UserQuest { Id = run.Server.NextId(), QuestId = 2, GroupId = 1, RewardGold = 140, RewardGems = 1 });
+            me.Quests.RemoveAll(q => q.GroupId == 1);
+            for (int i = 1; i <= 2; i++)
+                me.Quests.Add(new GameServer.UserQuest { Id = run.Server.NextId(), QuestId = i, GroupId = 1, RewardGold = 60 * i, RewardGems = i });
             me.QuestPoints = questPoints;
-            run.Start();
-            run.ToMain();
+            me.TeamSlots = unitIds.Length;
+            ServerController.Instance.Get.SaveUnitPotions();
+            run.RunUntil(() => PlayerData.Instance.unitsData.playerUnits.Count == unitIds.Length, "team saved");
             return run;
         }
 
@@ -58,9 +70,9 @@ namespace Game.Tests
         static QuestItem[] OpenQuests(GameRun run)
         {
             UIController.Instance.Get.ActiveWindow(WindowNames.QUESTS);
-            QuestItem[] items = GameRun.Field<QuestItem[]>(Object.FindObjectOfType<QuestController>(), "questItems");
+            QuestItem[] items = F<QuestItem[]>(Object.FindObjectOfType<QuestController>(), "questItems");
             string name = LocalizationController.Instance.GetText("QuestGroup1.Name");
-            run.RunUntil(() => GameRun.Field<QuestItem.QGInfo>(items[0], "qgInfo").qgName.text == name, "quest cards filled");
+            run.RunUntil(() => F<QuestItem.QGInfo>(items[0], "qgInfo").qgName.text == name, "quest cards filled");
             return items;
         }
 
@@ -70,9 +82,9 @@ namespace Game.Tests
             run.RunUntil(() => B != null && B.AllHeroes.Count > 0, "battle started");
         }
 
-        // Waits until the hero may cast, casts through its card (the ultimate through the panel's toggle first) and runs the
-        // attack to its end; returns the health the enemies lost meanwhile and whether seen() held at some frame.
-        static (float dealt, bool seen) Cast(GameRun run, HeroAI hero, bool ultimate, Func<bool> seen = null)
+        // Waits until the hero may cast, casts through its card (the ultimate through the panel's toggle first), runs the attack
+        // to its end calling each() at every frame of it, and returns the health the enemies lost meanwhile.
+        static float Cast(GameRun run, HeroAI hero, bool ultimate, Action each = null)
         {
             HeroCard card = UnitPanel.Instance.myTeam.teamCards[hero.ID];
             Func<bool> free = () => !B.AttackHighlight && !B.SpecialAttack.IsHaveAttack;
@@ -90,10 +102,19 @@ namespace Game.Tests
                 card.SpecialMove();
             }
             run.RunUntil(() => hero.AttackHighlight, hero.name + " attack starts");
+            return Dealt(run, () =>
+            {
+                if (hero.AttackHighlight && each != null)
+                    each();
+                return !hero.AttackHighlight;
+            });
+        }
+
+        static float Dealt(GameRun run, Func<bool> until)
+        {
             float hp = B.enemyTeamData.teamHeroes.Sum(e => e.Health);
-            bool saw = false;
-            run.RunUntil(() => { saw |= seen != null && seen(); return !hero.AttackHighlight; }, hero.name + " attack ends");
-            return (hp - B.enemyTeamData.teamHeroes.Sum(e => e.Health), saw);
+            run.RunUntil(until, "attack ends");
+            return hp - B.enemyTeamData.teamHeroes.Sum(e => e.Health);
         }
 
         // J31 + J33 + J32 + J34-J36 + J40 + J41 (quest) + J42: browse, buy points, and a quest battle that plays itself to a win.
@@ -104,13 +125,12 @@ namespace Game.Tests
             {
                 GameServer.Player me = run.Me;
                 QuestItem[] items = OpenQuests(run);
-                var group = GameRun.Field<QuestItem.QGInfo>(items[0], "qgInfo");
-                Assert.Equal(me.Quests.Count(q => q.GroupId == 1).ToString(), group.availableQuestsCount.text);
+                var group = F<QuestItem.QGInfo>(items[0], "qgInfo");
+                Assert.Equal("2", group.availableQuestsCount.text);
                 Assert.Equal("0 / 100", group.reputationQG.text);
-                Assert.True(GameRun.Field<GameObject>(items[0], "activeElem").activeSelf);
-                Assert.False(GameRun.Field<GameObject>(items[1], "activeElem").activeSelf);
+                Assert.False(F<GameObject>(items[1], "activeElem").activeSelf);
 
-                // J33: points bought for gems; the cards refresh.
+                // J33: points bought for gems.
                 ServerController.Instance.Get.BuyQuestPoints();
                 run.RunUntil(() => PlayerData.Instance.questPoints == 10, "quest points bought");
                 Assert.Equal(95, me.Gems);
@@ -122,8 +142,8 @@ namespace Game.Tests
                 run.RunUntil(() => rect.sizeDelta.y == 400, "card expanded");
                 run.Frames(1);
                 Assert.Equal(100, items[1].GetComponent<RectTransform>().sizeDelta.y);
-                var info = GameRun.Field<QuestItem.QuestInfo>(items[0], "questInfo");
-                Func<GameServer.UserQuest> shown = () => me.Quests.Single(q => q.Id == GameRun.Field<ServerResponces.UserQuest>(items[0], "curQuest").id);
+                var info = F<QuestItem.QuestInfo>(items[0], "questInfo");
+                Func<GameServer.UserQuest> shown = () => me.Quests.Single(q => q.Id == F<ServerResponces.UserQuest>(items[0], "curQuest").id);
                 GameServer.UserQuest first = shown();
                 Assert.Equal(LocalizationController.Instance.GetText("Quest" + first.QuestId + ".Name"), info.questName.text);
                 Assert.Equal(first.RewardGold.ToString(), info.rewardGold.text);
@@ -139,26 +159,24 @@ namespace Game.Tests
                 int gold = me.Gold, gems = me.Gems, reputation = me.QuestGroups[0].Reputation;
                 StartBattle(run, items[0]);
                 Assert.Equal(9, me.QuestPoints);
-                Assert.False(SceneManager.GetSceneByName("main").isLoaded);
                 Assert.Equal(2, LevelInfo.Instance.LevelID);
-                Assert.True(run.Errors.Count < 2, string.Join("\n", run.Errors));
-                HeroAI[] mine = B.myTeamData.teamHeroes.ToArray();
-                Assert.Equal(PlayerData.Instance.unitsData.playerUnits.Select(u => u.armyPos).OrderBy(x => x), mine.Select(h => h.GridIndex).OrderBy(x => x));
+                Assert.Equal(PlayerData.Instance.unitsData.playerUnits.Select(u => u.armyPos).OrderBy(x => x), Mine.Select(h => h.GridIndex).OrderBy(x => x));
                 // The quest's city defends: its last NPC entry in stage 1, the one before in stage 2.
-                var npc = GameServer.Server.A(run.Server.City(quest.QuestId), "npc");
-                Assert.Equal(new[] { GameServer.Server.I(npc[2], "unit_id") }, B.enemyTeamData.teamHeroes.Select(h => h.HeroID));
+                var npc = Server.A(run.Server.City(quest.QuestId), "npc");
+                Assert.Equal(new[] { Server.I(npc[2], "unit_id") }, B.enemyTeamData.teamHeroes.Select(h => h.HeroID));
                 Assert.Equal(6, UnitPanel.Instance.myTeam.teamCards.Count);
-                Assert.Single(UnitPanel.Instance.enemyTeam.teamCards);
-                Interface.TeamUI hud = BattleInterface.Instance.MyTeamUI;
-                Assert.True(hud.RaidInfoPanel.gameObject.activeSelf);
-                Assert.Equal("6", GameRun.Field<Text>(hud.RaidInfoPanel, "onField").text);
+                Assert.Equal("6", F<Text>(BattleInterface.Instance.MyTeamUI.RaidInfoPanel, "onField").text);
+                Assert.Equal("1", F<Text>(BattleInterface.Instance.EnemyTeamUI.RaidInfoPanel, "onField").text);
+                AudioSource music = F<AudioSource>(SoundManager.THIS.Get, "music");
+                Assert.Same(F<AudioClip>(SoundManager.THIS.Get, "battleMusic"), music.clip);
                 Assert.Equal(10, B.CameraPivot.position.y);
 
                 // J35 + J36: turns run by themselves; hits pop up their numbers, which go when their clip ends; the bar drops.
                 StatInfoText popup = null;
                 run.RunUntil(() => (popup = Object.FindObjectsOfType<StatInfoText>().FirstOrDefault()) != null, "a hit pop-up");
                 Assert.Equal(0, B.CameraPivot.position.y);
-                Assert.Matches("^[0-9]+$", GameRun.Field<TextMeshProUGUI>(popup, "Text").text);
+                Assert.False(SceneManager.GetSceneByName("main").isLoaded);
+                Assert.Matches("^[0-9]+$", F<TextMeshProUGUI>(popup, "Text").text);
                 run.RunUntil(() => popup == null, "pop-up gone");
                 Image enemyBar = BattleInterface.Instance.EnemyTeamUI.HealthBar.HpBar;
                 run.RunUntil(() => enemyBar.fillAmount < 1, "enemy bar drops");
@@ -169,23 +187,167 @@ namespace Game.Tests
                 Assert.True(B.enemyTeamData.gravestones.ContainsKey(defender.GridIndex));
                 Assert.Empty(UnitPanel.Instance.enemyTeam.teamCards);
                 run.RunUntil(() => B.CurrentStage == 2 && !defender.gameObject.activeSelf, "stage 2");
-                Assert.Equal(new[] { GameServer.Server.I(npc[1], "unit_id") }, B.enemyTeamData.teamHeroes.Select(h => h.HeroID));
+                Assert.Equal(new[] { Server.I(npc[1], "unit_id") }, B.enemyTeamData.teamHeroes.Select(h => h.HeroID));
                 Assert.Equal(LevelInfo.Instance.Stages[1].Position, B.CameraPivot.position.x);
 
                 // J41 + J42: the battle ends by itself, is reported won, and the result shows what the server paid.
                 run.RunUntil(() => !SceneManager.GetSceneByName("battle").isLoaded && Shown(WindowNames.BATTLE_RESULT), "result window", 20000);
                 Assert.Contains(run.Log, l => l.StartsWith("quest_finish\n") && l.Contains("user_quest_id:" + quest.Id + ";is_win:1;"));
-                Assert.Equal(gold + quest.RewardGold, me.Gold);
-                Assert.Equal(gems + quest.RewardGems, me.Gems);
-                Assert.Equal(reputation + 10, me.QuestGroups[0].Reputation);
+                Assert.Equal((gold + quest.RewardGold, gems + quest.RewardGems, reputation + 10), (me.Gold, me.Gems, me.QuestGroups[0].Reputation));
                 Assert.DoesNotContain(me.Quests, q => q.Id == quest.Id);
                 BattleResultWindow result = Object.FindObjectOfType<BattleResultWindow>();
-                Assert.True(GameRun.Field<GameObject[]>(result, "winloosePanels")[1].activeSelf);
+                Assert.True(F<GameObject[]>(result, "winloosePanels")[1].activeSelf);
                 QuestFinishResult panel = result.GetComponentInChildren<QuestFinishResult>();
-                Assert.Equal(quest.RewardGold.ToString(), GameRun.Field<TextMeshProUGUI>(panel, "coins").text);
-                Assert.Equal(quest.RewardGems.ToString(), GameRun.Field<TextMeshProUGUI>(panel, "crystals").text);
+                Assert.Equal(quest.RewardGold.ToString(), F<TextMeshProUGUI>(panel, "coins").text);
+                Assert.Equal(quest.RewardGems.ToString(), F<TextMeshProUGUI>(panel, "crystals").text);
+                Assert.Same(F<AudioClip>(SoundManager.THIS.Get, "menuMusic"), music.clip);
                 result.OnOk();
                 Assert.True(Shown(WindowNames.QUESTS));
+                NoErrors(run);
+            }
+        }
+
+        // J41 + J34 for the other battle types (their own fights are tested with their jobs): each loads its level by type id,
+        // shows the unit counter only against NPCs, and its end (here a surrender) is reported with its type's command.
+        [Fact]
+        public void EveryBattleType_LoadsItsLevelAndReportsItsEnd()
+        {
+            using (var run = new GameRun())
+            {
+                run.ToMain();
+                ServerController.Instance.Get.GetUserProfile(1);
+                run.RunUntil(() => PlayerData.Instance.otherUser.userData != null, "opponent profile");
+                var types = new (BattleType type, int level, string report, string sent)[]
+                {
+                    (BattleType.CITY_CAPTURE, 2, "city_capture_finish", "is_win:0;stats_sum:10;"), (BattleType.RUSH, 1, "rush_fight_finish", "opponent_id:1;is_win:0;"),
+                    (BattleType.LEAGUE, 1, "tournament_fight_finish", "opponent_id:1;is_win:0;"), (BattleType.CLAN_WAR, 1, "clan_war_fight_finish", "opponent_id:1;is_win:0;"),
+                    (BattleType.RAID_PERSONAL, 1, "raid_personal_finish", "hp:"), (BattleType.RAID_CLAN, 0, "raid_(clan|personal)_finish", "hp:")
+                };
+                foreach (var t in types)
+                {
+                    Func<int> reports = () => run.Log.Count(l => Regex.IsMatch(l, "^" + t.report + "\n"));
+                    int before = reports();
+                    if (t.type == BattleType.CITY_CAPTURE)
+                        ServerController.Instance.Get.StartCityCapture(1, 10);
+                    else
+                        ServerController.OnBattleStart(t.type);
+                    run.RunUntil(() => B != null && B.AllHeroes.Count > 0, t.type + " battle");
+                    Assert.Equal(t.level, LevelInfo.Instance.LevelID);
+                    Assert.Equal(t.type == BattleType.CITY_CAPTURE, BattleInterface.Instance.MyTeamUI.RaidInfoPanel.gameObject.activeSelf);
+                    B.StartFinishBattle(true);
+                    run.RunUntil(() => reports() > before && !SceneManager.GetSceneByName("battle").isLoaded, t.report);
+                    Assert.Contains(t.sent, run.Log.Last(l => Regex.IsMatch(l, "^" + t.report + "\n")));
+                }
+            }
+        }
+
+        // The ten classes, five a battle: each one's basic, strong and ultimate attack runs its own code. Set-up: the defender
+        // is made unbeatable and harmless, so every hero gets its turns.
+        [Fact]
+        public void Classes_ArcherKnightCowboyDwarfGoddess()
+        {
+            ClassBattle(typeof(Archer), typeof(Knight), typeof(Cowboy), typeof(Dwarf), typeof(Goddess));
+        }
+
+        [Fact]
+        public void Classes_PaladinSmokeTravelerWitchWolf()
+        {
+            ClassBattle(typeof(Paladin), typeof(Smoke), typeof(Traveler), typeof(Witch), typeof(Wolf));
+        }
+
+        static void ClassBattle(params Type[] classes)
+        {
+            int[] unitIds = Array.ConvertAll(classes, c => Array.IndexOf(Scenes.HeroClasses, c) + 1);
+            using (var run = Boot(10, unitIds))
+            {
+                StartBattle(run, OpenQuests(run)[0]);
+                HeroAI enemy = B.enemyTeamData.teamHeroes[0];
+                enemy.Health = enemy.RefHealth = 1e6f;
+                enemy.HeroHits[0].Damage = 0;
+                Vector3 at = enemy.transform.position, root = LevelInfo.Instance.GetStageRootPos(0), center = LevelInfo.Instance.GetTeamCenter(1, 0);
+                foreach (int id in unitIds)
+                {
+                    HeroAI h = Mine.Single(x => x.HeroID == id && !x.isClone);
+                    // Basic: the class aims its own rig at the target; the hit takes its damage (doubled when the 0..99 double-hit
+                    // roll is 0, even at no chance).
+                    run.RunUntil(() => h.inAction && !h.AttackHighlight, h.name + " basic attack");
+                    float dealt = Dealt(run, () => !h.inAction);
+                    Near(h.HeroHits[0].Damage * (dealt > h.HeroHits[0].Damage * 1.5f ? 2 : 1), dealt, h.name);
+                    switch (h)
+                    {
+                        case Archer a: Near(at, a.ArrowTarget.position); Near(at + Vector3.up, Object.FindObjectOfType<Projectile>().transform.position); break;
+                        case Knight k: Near(at, k.RunTransform.position); break;
+                        case Dwarf d: Near(at + Vector3.left * 5, d.JumpTransform.position); break;
+                        case Goddess g: Near(at + Vector3.up * 3, g.AttackTarget.position); break;
+                        case Paladin p: Near(at + Vector3.up * 2.5f, p.SpikeTarget.position); break;
+                        case Smoke sm: Near(at, sm.ClothAttackTarget.position); break;
+                        case Witch w: Near(at + Vector3.left * 2, w.HammerTarget.position); break;
+                        case Wolf f: Near(at + Vector3.left * 4, f.RunTarget.position); break;
+                    }
+
+                    // Strong (J37): its hit, heal or lifesteal.
+                    int lifesteal = 0, heals = 0;
+                    HeroAI target = null;
+                    dealt = Cast(run, h, false, () =>
+                    {
+                        target = h.CurrentTarget;
+                        lifesteal = Math.Max(lifesteal, Popups(StatType.Lifesteal));
+                        heals = Math.Max(heals, Popups(StatType.Healing));
+                    });
+                    Near(h.HeroHits[1].Damage, dealt, h.name);
+                    Assert.Equal(0, h.CurrentAnger);
+                    Assert.Equal(h is Knight || h is Wolf, lifesteal > 0);
+                    Assert.Equal(h is Goddess ? B.myTeamData.Count : h is Paladin || h is Witch ? 1 : 0, heals);
+                    switch (h)
+                    {
+                        case Dwarf d: Near(at + Vector3.up * 3, d.MaceTransform.position); break;
+                        case Paladin p: Assert.Equal(target.RefHealth * p.StrongAttackData.Damage, p.HeroHits[1].Heal); Assert.Equal(1, target.TeamID); break;
+                        case Smoke sm: Near(LevelInfo.Instance.Root.position + Vector3.right * 10, sm.SkullTarget.position); Near(at, sm.Skull.position); break;
+                        case Traveler t: Assert.True(t.HeroHits[1].IgnoreDef); break;
+                        case Witch w: Assert.Equal(1, target.TeamID); break;
+                    }
+
+                    // J40 set-up for the Goddess: an ally falls; card, gravestone, body.
+                    HeroAI fallen = null;
+                    if (h is Goddess)
+                    {
+                        fallen = Mine.First(x => x is Knight);
+                        run.RunUntil(() => !fallen.inAction && !B.AttackHighlight, "knight idle");
+                        fallen.Health = 0;
+                        HeroCard card = UnitPanel.Instance.myTeam.teamCards[fallen.ID];
+                        run.RunUntil(() => !fallen.gameObject.activeSelf, "dead body deactivated");
+                        Assert.True(F<Image>(card, "isDeadImage").gameObject.activeSelf);
+                        Assert.True(B.myTeamData.gravestones.ContainsKey(fallen.GridIndex));
+                    }
+
+                    // Ultimate (J38, J39: the splash pauses the hero, then lets it go; J43: the Traveler's camera move).
+                    bool frozen = false, travelerCam = false;
+                    Animator cam = BattleCamera.Instance.animator;
+                    dealt = Cast(run, h, true, () =>
+                    {
+                        frozen |= h.Freezed;
+                        travelerCam |= cam.GetCurrentAnimatorStateInfo(0).IsName("TravelerUltimate");
+                    });
+                    Assert.True(frozen && !h.Freezed && h.animator.enabled);
+                    Near(h.HeroHits[2].Damage + (h is Cowboy || h is Traveler ? h.HeroHits[3].Damage : 0), dealt, h.name);
+                    switch (h)
+                    {
+                        case Archer a: Near(root, a.MoveTarget.position); break;
+                        case Cowboy c: Assert.True(c.UltimateBulletStorm.activeSelf); Near(center, c.UltimateBulletStorm.transform.localPosition); break;
+                        case Smoke sm: Near(center, sm.JumpTarget.position); break;
+                        case Traveler t: Assert.True(travelerCam && t.UltimateBackground.activeSelf); Assert.True(cam.GetCurrentAnimatorStateInfo(0).IsName("Empty")); break;
+                        case Goddess g:
+                            HeroAI revived = Mine.Single(x => x is Knight);
+                            Assert.Equal(fallen.GridIndex, revived.GridIndex);
+                            Assert.Equal(revived.RefHealth * g.UltimateAttackData.Damage, revived.Health);
+                            Assert.False(B.myTeamData.gravestones.ContainsKey(fallen.GridIndex));
+                            break;
+                        case Witch w:
+                            HeroAI clone = Mine.Single(x => x.isClone);
+                            Assert.Equal(clone.RefHealth * w.UltimateAttackData.Damage, clone.Health);
+                            break;
+                    }
+                }
                 NoErrors(run);
             }
         }

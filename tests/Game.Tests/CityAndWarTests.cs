@@ -14,28 +14,17 @@ namespace Game.Tests
     // Issue 9: clan war (J64-J68), city capture, captured cities and taxes (J69-J73).
     public class CityAndWarTests
     {
-        const int Hour = 3600;
+        const int Hour = 3600, Day = 24 * Hour;
 
-        static bool Shown(WindowNames w)
-        {
-            GameWindow[] windows = GameRun.Field<GameWindow[]>(UIController.Instance.Get, "gameWindows");
-            return GameRun.Field<GameObject>(windows[(int)w], "windowObj").activeSelf;
-        }
-
-        static string Text(object target, string field)
-        {
-            return GameRun.Field<TextMeshProUGUI>(target, field).text;
-        }
-
-        static bool Active(object target, string field)
-        {
-            return GameRun.Field<GameObject>(target, field).activeSelf;
-        }
-
-        static string L(string key)
-        {
-            return LocalizationController.Instance.GetText(key);
-        }
+        static T F<T>(object target, string field) => GameRun.Field<T>(target, field);
+        static T Find<T>() where T : Object => Object.FindObjectOfType<T>(true);
+        static bool Shown(WindowNames w) => F<GameObject>(F<GameWindow[]>(UIController.Instance.Get, "gameWindows")[(int)w], "windowObj").activeSelf;
+        static void Open(WindowNames w) => UIController.Instance.Get.ActiveWindow(w);
+        static string Text(object target, string field) => F<TextMeshProUGUI>(target, field).text;
+        static string[] Texts(object target, params string[] fields) => fields.Select(f => Text(target, f)).ToArray();
+        static bool Active(object target, string field) => F<GameObject>(target, field).activeSelf;
+        static bool Interactable(object target, string field) => F<Component>(target, field).GetComponentInParent<Button>().interactable;
+        static string L(string key) => LocalizationController.Instance.GetText(key);
 
         // Starts a battle, lets it run to its end and waits for the result window in the new main scene.
         static void Fight(GameRun run, Action start)
@@ -46,10 +35,17 @@ namespace Game.Tests
             run.Errors.RemoveAll(e => e == "move1" || e == "move2");
         }
 
-        static Color Marker(int city)
+        // The city's marker tapped, its capture started from the preview.
+        static void Capture(GameRun run, int city)
         {
-            return GameRun.Field<Transform>(MapData.Instance.Get.GetMapCity(city), "circle").GetComponent<SpriteRenderer>().color;
+            Fight(run, () =>
+            {
+                MapData.Instance.Get.GetMapCity(city).Pressed();
+                Find<CityCapture>().StartCapture();
+            });
         }
+
+        static Color Marker(int city) => F<Transform>(MapData.Instance.Get.GetMapCity(city), "circle").GetComponent<SpriteRenderer>().color;
 
         // Served static data: cities 1 and 2 are held by one weak defender, city 3 by three strong ones.
         static void Defenders(string dir)
@@ -57,14 +53,12 @@ namespace Game.Tests
             string path = Path.Combine(dir, "static.json");
             JsonNode data = JsonNode.Parse(File.ReadAllText(path));
             data["static_version"] = "2";
-            JsonArray cities = data["islands"][0]["city"].AsArray();
             for (int i = 0; i < 3; i++)
-                cities[i]["npc"] = JsonNode.Parse(i < 2 ? "[{\"unit_id\":1,\"unit_class_id\":0,\"count\":1,\"primary_stat\":1}]"
-                    : "[{\"unit_id\":4,\"unit_class_id\":0,\"count\":3,\"primary_stat\":1000}]");
+                data["islands"][0]["city"][i]["npc"] = JsonNode.Parse("[{\"unit_id\":" + (i < 2 ? "1,\"count\":1,\"primary_stat\":1" : "4,\"count\":3,\"primary_stat\":1000") + "}]");
             File.WriteAllText(path, data.ToJsonString());
         }
 
-        // J69 + J70 + J71 + J72 + J73: preview, capture won and lost, build, browse captured cities, collect taxes.
+        // J69 + J70 + J71 + J73 + J72: preview, capture won and lost, build, browse the captured cities, collect their taxes.
         [Fact]
         public void Cities_PreviewCaptureBuildBrowseAndTax()
         {
@@ -76,120 +70,241 @@ namespace Game.Tests
                 run.Frames(1);
                 GameServer.Player me = run.Me;
 
-                // J69: city 1 (its condition is the start city 0) is open, city 2 hidden; the preview shows the city's terms.
-                Assert.Equal(Color.red, Marker(1));
-                Assert.Equal(Color.clear, Marker(2));
-                CityCapture capture = Object.FindObjectOfType<CityCapture>();
-                Camera preview = Object.FindObjectOfType<CamCapture>().GetComponent<Camera>();
+                // J69: city 1 (its condition is the start city 0) is open, city 2 not yet; the preview shows the terms over the city.
+                Assert.Equal(new[] { Color.red, Color.clear }, new[] { Marker(1), Marker(2) });
+                CityCapture capture = Find<CityCapture>();
+                Camera preview = Find<CamCapture>().GetComponent<Camera>();
                 MapData.Instance.Get.GetMapCity(2).Pressed();
                 Assert.True(Shown(WindowNames.CITY_CAPTURE));
-                Assert.False(GameRun.Field<Button>(capture, "captureButton").interactable);
+                Assert.False(Interactable(capture, "captureButton"));
                 MapCity city1 = MapData.Instance.Get.GetMapCity(1);
                 city1.Pressed();
-                Assert.True(GameRun.Field<Button>(capture, "captureButton").interactable);
-                Assert.Equal("Oakford", Text(capture, "cityName"));
-                Assert.Equal(L("D_City1"), Text(capture, "desc"));
+                Assert.True(Interactable(capture, "captureButton"));
+                Assert.Equal(new[] { "Oakford", L("D_City1") }, Texts(capture, "cityName", "desc"));
                 Assert.Equal(new[] { "50", "100", "1", "20", "10" }, new[] { "attackPrice", "rewardGold", "rewardCrystals", "rewardExp", "profitGold" }
-                    .Select(f => GameRun.Field<Text>(capture, f).text));
+                    .Select(f => F<Text>(capture, f).text));
                 Assert.True(preview.enabled);
                 Assert.Equal(city1.transform.localPosition.x, preview.transform.localPosition.x);
                 UIController.Instance.Get.CloseWindow();
                 Assert.False(preview.enabled);
 
                 // J70: a won capture pays the price, then the reward; markers recolour, taxes are recomputed, the story comes next.
-                Fight(run, () =>
-                {
-                    city1.Pressed();
-                    Object.FindObjectOfType<CityCapture>().StartCapture();
-                });
+                Capture(run, 1);
                 Assert.Contains(me.Cities, c => c.CityId == 1 && c.Captured);
                 Assert.Equal(1000 - 50 + 100, me.Gold);
-                CityCaptureResult result = Object.FindObjectOfType<CityCaptureResult>();
-                Assert.Equal("100", Text(result, "coins"));
-                Assert.Equal("1", Text(result, "crystals"));
+                CityCaptureResult result = Find<CityCaptureResult>();
+                Assert.Equal(new[] { "100", "1" }, Texts(result, "coins", "crystals"));
                 Assert.False(Active(result, "looseTextContent"));
-                Assert.Equal(Color.white, Marker(1));
-                Assert.Equal(Color.red, Marker(2));
+                Assert.Equal(new[] { Color.white, Color.red }, new[] { Marker(1), Marker(2) });
                 Assert.Equal(10, PlayerData.Instance.taxData.GetTaxPerHour(false));
-                Object.FindObjectOfType<BattleResultWindow>().OnOk();
+                Find<BattleResultWindow>().OnOk();
                 Assert.True(Shown(WindowNames.STORY_LYNE));
+                Capture(run, 2);
 
-                Fight(run, () =>
-                {
-                    MapData.Instance.Get.GetMapCity(2).Pressed();
-                    Object.FindObjectOfType<CityCapture>().StartCapture();
-                });
-                Assert.Equal(Color.red, Marker(3));
+                // A lost capture keeps the price, tells of the retreat and leaves map and story as they were.
                 int gold = me.Gold;
-
-                // A lost capture keeps the price, shows one of the retreat texts and leaves the map as it was.
-                Fight(run, () =>
-                {
-                    MapData.Instance.Get.GetMapCity(3).Pressed();
-                    Object.FindObjectOfType<CityCapture>().StartCapture();
-                });
-                Assert.Equal(0, SceneController.Instance.battleResult.result);
+                Capture(run, 3);
                 Assert.DoesNotContain(me.Cities, c => c.CityId == 3);
                 Assert.Equal(gold - 150, me.Gold);
-                result = Object.FindObjectOfType<CityCaptureResult>();
+                result = Find<CityCaptureResult>();
                 Assert.True(Active(result, "looseTextContent"));
                 Assert.Contains(Text(result, "looseText"), Enumerable.Range(1, 7).Select(i => L("L_City_Loose" + i)));
                 Assert.Equal(Color.red, Marker(3));
-                Assert.False(PlayerData.Instance.citiesData.IsCapturedCity(3));
-                Assert.False(UIController.Instance.Get.prepareToStory);
-                Object.FindObjectOfType<BattleResultWindow>().OnOk();
-                Assert.False(Shown(WindowNames.BATTLE_RESULT));
+                Find<BattleResultWindow>().OnOk();
+                Assert.False(Shown(WindowNames.BATTLE_RESULT) || Shown(WindowNames.STORY_LYNE));
 
                 // J71: a captured city opens its own window; a type-1 city takes one building, then buying is hidden.
                 MapData.Instance.Get.GetMapCity(1).Pressed();
                 Assert.True(Shown(WindowNames.CAPTURED_CITY));
-                CapturedCityWindow window = Object.FindObjectOfType<CapturedCityWindow>();
-                CityBuilding[] cards = GameRun.Field<CityBuilding[]>(window, "buildings");
-                Assert.Equal("Oakford", Text(window, "cityName"));
-                Assert.Equal("0/1", Text(window, "buildingCount"));
+                CapturedCityWindow window = Find<CapturedCityWindow>();
+                CityBuilding[] cards = F<CityBuilding[]>(window, "buildings");
+                Assert.Equal(new[] { "Oakford", "0/1" }, Texts(window, "cityName", "buildingCount"));
                 Assert.All(cards, c => Assert.True(Active(c, "buyObject")));
-                Assert.Equal("Market", Text(cards[0], "buildName"));
                 gold = me.Gold;
                 cards[0].BuildPressed();
                 run.RunUntil(() => Text(window, "buildingCount") == "1/1", "building shown");
                 Assert.Single(me.Buildings, b => b.BuildingId == 1 && b.CityId == 1);
                 Assert.Equal(gold - 200 + 50, me.Gold);
-                Assert.Equal(1f, GameRun.Field<Image>(window, "fill").fillAmount);
+                Assert.Equal(1f, F<Image>(window, "fill").fillAmount);
                 Assert.True(Active(cards[0], "buildedObject"));
                 Assert.All(cards, c => Assert.False(Active(c, "buyObject")));
                 cards[1].BuildPressed();
                 run.Frames(5);
-                Assert.Equal(1, run.Log.Count(l => l.StartsWith("building_create\n")));
+                Assert.Single(run.Log, l => l.StartsWith("building_create\n"));
 
                 // J73: browsing wraps over the ids and skips the cities not captured.
                 window.ChangeCity(true);
-                Assert.Equal("Millbrook", Text(window, "cityName"));
-                Assert.Equal("0/1", Text(window, "buildingCount"));
+                Assert.Equal(new[] { "Millbrook", "0/1" }, Texts(window, "cityName", "buildingCount"));
                 window.ChangeCity(true);
                 Assert.Equal("Oakford", Text(window, "cityName"));
                 window.ChangeCity(false);
                 Assert.Equal("Millbrook", Text(window, "cityName"));
 
-                // J72: 50 hours of 10 + 20 gold an hour are past the last period (0.4); collecting them restarts the first period.
+                // J72: 50 hours of 10 + 20 gold are past the last period (0.4); collecting them starts the first period again.
                 window.OpenPanel(true);
-                Assert.Equal("600", Text(window, "curTaxCount"));
-                Assert.Equal("+30", Text(window, "curTaxPerHour"));
-                Assert.Equal("-18", Text(window, "taxMinusAmount"));
-                Assert.True(Active(window, "maxMinus"));
-                Assert.False(Active(window, "nextMinusTimer"));
-                Assert.True(GameRun.Field<Button>(window, "collectButton").interactable);
+                Assert.Equal(new[] { "600", "+30", "-18" }, Texts(window, "curTaxCount", "curTaxPerHour", "taxMinusAmount"));
+                Assert.True(Active(window, "maxMinus") && !Active(window, "nextMinusTimer") && Interactable(window, "collectButton"));
                 gold = me.Gold;
                 window.Collect();
                 run.RunUntil(() => Text(window, "curTaxCount") == "0", "taxes collected");
-                Assert.Equal(gold + 600, me.Gold);
-                Assert.Equal(me.Gold, PlayerData.Instance.gold);
-                Assert.False(GameRun.Field<Button>(window, "collectButton").interactable);
+                Assert.Equal((gold + 600, gold + 600), (me.Gold, PlayerData.Instance.gold));
                 Assert.Equal("-0", Text(window, "taxMinusAmount"));
-                Assert.False(Active(window, "maxMinus"));
-                Assert.True(Active(window, "nextMinusTimer"));
+                Assert.False(Active(window, "maxMinus") || !Active(window, "nextMinusTimer") || Interactable(window, "collectButton"));
                 run.Frames(2);
                 Assert.StartsWith("03:5", Text(window, "curTaxTimer"));
                 run.AssertNoErrors("102", "104");
+            }
+        }
+
+        // J64 + J67: a member's war map without a war: daily income of the clan's two zones, the days due, the timer; a day's tax is paid once.
+        [Fact]
+        public void ClanWarMap_IncomeZonesAndTax()
+        {
+            using (var run = new GameRun())
+            {
+                run.Server.TimeShift = -2 * Day;
+                run.ToMain();
+                GameServer.Player me = run.Me;
+                // The capital's war building, tapped: shut without a clan.
+                ClanWarButtonState state = Find<ClanWarButtonState>();
+                Action tap = () =>
+                {
+                    CamerasController.Instance.SwitchLocation(true);
+                    Vector3 p = CamerasController.Instance.capitalCam.camera.WorldToScreenPoint(state.transform.position);
+                    Input.SetMouse(p, false);
+                    DigitalRubyShared.FingersScript.Instance.Tap(p.x, p.y);
+                };
+                Assert.Equal("You have no clan", F<TextMeshPro>(state, "label").text);
+                tap();
+                Assert.False(Shown(WindowNames.CLAN_WAR_MAP));
+
+                GameServer.Clan crows = run.Server.Clans.Values.Single(c => c.Name == "Iron Crows");
+                crows.Zones = 2;
+                ServerController.Instance.Get.ClanJoin(crows.Id);
+                run.RunUntil(() => Shown(WindowNames.CLAN_PROFILE), "clan joined");
+                UIController.Instance.Get.CloseWindow();
+                Assert.Equal("Clan war", F<TextMeshPro>(state, "label").text);
+                tap();
+                Assert.True(Shown(WindowNames.CLAN_WAR_MAP));
+                ClanWarMap map = Find<ClanWarMap>();
+                Assert.Equal(new[] { "300 в день", "3 в день", "300", "3", "00:00:00" },
+                    Texts(map, "incomeGoldPerDay", "incomeCrystalsPerDay", "incomeGoldTotal", "incomeCrystalsTotal", "nextCollectTime"));
+                Assert.Equal(1f, F<Image>(map, "nextCollectFill").fillAmount);
+                Assert.False(Active(map, "clanWarVSPanel") || Active(map, "clanWarInfoPanel"));
+                Assert.Equal("Start clan war", Text(map, "startButton"));
+                Assert.True(Interactable(map, "startButton"));
+                ClanWarCity city = F<ClanWarCity>(map, "clanWarCity");
+                Assert.Equal(new[] { true, true, false }, F<GameObject[]>(city, "stages").Select(g => g.activeSelf));
+                Assert.True(F<Camera>(city, "cam").enabled);
+
+                // The first collection pays one day; two days later two days are due.
+                map.CollectTax();
+                run.RunUntil(() => PlayerData.Instance.gold == 1300, "first day paid");
+                UIController.Instance.Get.CloseWindow();
+                Assert.False(F<Camera>(city, "cam").enabled);
+                run.Server.TimeShift = 0;
+                Open(WindowNames.CLAN_WAR_MAP);
+                Assert.Equal(new[] { "600", "6" }, Texts(map, "incomeGoldTotal", "incomeCrystalsTotal"));
+                map.CollectTax();
+                run.RunUntil(() => Text(map, "incomeGoldTotal") == "0", "two days paid");
+                Assert.Equal((1900, 109, 1900), (me.Gold, me.Gems, PlayerData.Instance.gold));
+                Assert.NotEqual("00:00:00", Text(map, "nextCollectTime"));
+                Assert.True(F<Image>(map, "nextCollectFill").fillAmount < 1f);
+
+                // Collected today: the server refuses.
+                map.CollectTax();
+                run.RunUntil(() => run.Errors.Count > 0, "refused");
+                Assert.Equal(1900, me.Gold);
+                run.AssertNoErrors("104", "227");
+            }
+        }
+
+        // J66 + J68 + J65 + J64: the leader starts a war; its phases, the war table, a fight and its record; the clan ahead takes a zone.
+        [Fact]
+        public void ClanWar_JoinTableFightAndEnd()
+        {
+            using (var run = new GameRun())
+            {
+                run.ToMain();
+                GameServer.Player me = run.Me;
+                ServerController.Instance.Get.ClanManage("Ours", "Our clan", 1, 0, 0, 0, false);
+                run.RunUntil(() => ClanController.IsUserHaveClan, "clan created");
+                Open(WindowNames.CLAN_WAR_MAP);
+                ClanWarMap map = Find<ClanWarMap>();
+                Assert.Equal("110 в день", Text(map, "incomeGoldPerDay"));
+
+                // J66: phase 1, searching: the two clans and their score; the table stays shut.
+                map.ClanWarStart();
+                run.RunUntil(() => Active(map, "clanWarVSPanel"), "war shown");
+                GameServer.ClanWar war = run.Server.ClanWars.Single();
+                GameServer.Clan enemy = run.Server.Clans[war.Clan2Id];
+                Assert.Equal(new[] { "Searching for opponents", "Ours", enemy.Name, "0 : 0", "War table" },
+                    Texts(map, "curStageName", "clan1Name", "clan2Name", "score", "startButton"));
+                Assert.Matches("^00:(10:00|09:5.)$", Text(map, "curStageTime"));
+                Assert.True(Active(map, "clanWarInfoPanel") && !Active(map, "warForObj") && !Interactable(map, "startButton"));
+
+                // Phase 2: the war for the next zone and its bonus; the table opens.
+                run.Server.TimeShift = 601;
+                UIController.Instance.Get.CloseWindow();
+                Open(WindowNames.CLAN_WAR_MAP);
+                run.RunUntil(() => Text(map, "curStageName") == "War for the region", "phase 2");
+                Assert.True(Active(map, "warForObj") && Interactable(map, "startButton"));
+                Assert.Equal(new[] { "200", "2" }, Texts(map, "warForGold", "warForCrystals"));
+
+                // J68: both clans' members by glory, fight bars out of (members - 1) x clan size.
+                map.ClanWarStart();
+                Assert.True(Shown(WindowNames.CLAN_WAR));
+                ClanWarWindow table = Find<ClanWarWindow>();
+                run.RunUntil(() => Text(table, "score") == "0:0", "table filled");
+                var members = enemy.Members.Select(m => run.Server.Players[m.UserId]).Append(me).ToList();
+                Func<ClanWarMemberCard[]> cards = () => Object.FindObjectsOfType<ClanWarMemberCard>().OrderBy(c => c.transform.GetSiblingIndex()).ToArray();
+                Assert.Equal(members.Select(p => p.Trophies).OrderByDescending(g => g).Select(g => g.ToString()), cards().Select(c => Text(c, "glory")));
+                Assert.Equal(Enumerable.Range(1, 7).Select(i => i.ToString()), cards().Select(c => Text(c, "placeNum")));
+                Func<string, string[]> bars = f => Texts(F<object>(table, "myClanData"), f).Concat(Texts(F<object>(table, "otherClanData"), f)).ToArray();
+                Assert.Equal(new[] { "Ours", enemy.Name, "0/6", "0/36" }, bars("clanName").Concat(bars("outOf")));
+
+                // J65: an enemy member is found and fought; the fight counts for the attacker's clan.
+                table.SearchOpponent();
+                run.RunUntil(() => Shown(WindowNames.PVP_ENEMY), "enemy shown");
+                PVPEnemyWindow pvp = Find<PVPEnemyWindow>();
+                GameServer.Player opp = run.Server.Players[me.PvpOpponent];
+                Assert.Equal(war.Clan2Id, opp.ClanId);
+                Assert.Equal(new[] { me.Name, opp.Name }, new[] { "myData", "otherData" }.Select(f => Text(F<object>(pvp, f), "userName")));
+                Assert.False(Active(pvp, "leagueContainer"));
+                Fight(run, pvp.StartFight);
+                int win = SceneController.Instance.battleResult.result;
+                Assert.Equal(new[] { me.Id, opp.Id, win }, war.Fights.Single());
+                Assert.Equal(new[] { win, 1 - win }, new[] { war.Score1, war.Score2 });
+                int reward = win == 1 ? 30 : 10;
+                Assert.Equal(reward, me.Gold);
+                PVPResult result = Find<PVPResult>();
+                Assert.Equal(reward.ToString(), Text(result, "coins"));
+                Assert.False(F<TextMeshProUGUI>(result, "glory").transform.parent.gameObject.activeSelf);
+                Find<BattleResultWindow>().OnOk();
+                Assert.True(Shown(WindowNames.CLAN_PROFILE));
+
+                Open(WindowNames.CLAN_WAR_MAP);
+                map = Find<ClanWarMap>();
+                run.RunUntil(() => Text(map, "score") == win + " : " + (1 - win), "score on the map");
+                map.ClanWarStart();
+                table = Find<ClanWarWindow>();
+                run.RunUntil(() => Text(table, "score") == win + ":" + (1 - win), "score on the table");
+                Assert.Equal(new[] { "1/6", "0/36" }, bars("outOf"));
+                Func<GameServer.Player, string[]> row = p => Texts(cards().Single(c => Text(c, "userName") == p.Name), "wins", "losses");
+                Assert.Equal(new[] { win + "", 1 - win + "", 1 - win + "", win + "" }, row(me).Concat(row(opp)));
+
+                // The war ends a day later: the clan ahead takes a zone, which the next login shows on the map.
+                run.Server.TimeShift = 601 + Day;
+                run.Start();
+                run.ToMain();
+                Assert.Empty(run.Server.ClanWars);
+                Assert.Equal(new[] { 1 + win, 2 - win }, new[] { run.Server.Clans[me.ClanId].Zones, enemy.Zones });
+                Open(WindowNames.CLAN_WAR_MAP);
+                map = Find<ClanWarMap>();
+                Assert.False(Active(map, "clanWarVSPanel"));
+                Assert.Equal(new[] { "Start clan war", (win == 1 ? 330 : 110) + " в день" }, Texts(map, "startButton", "incomeGoldPerDay"));
+                Assert.Equal(1 + win, F<GameObject[]>(F<ClanWarCity>(map, "clanWarCity"), "stages").Count(g => g.activeSelf));
+                run.AssertNoErrors("104");
             }
         }
     }

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -32,13 +31,12 @@ namespace Game.Tests
         }
 
         // A tap on the tournament building in the capital view (the building stands at the view's centre).
-        static void TapTournamentBuilding(GameRun run)
+        static void TapTournamentBuilding()
         {
             if (!CamerasController.IsCapital)
                 Object.FindObjectOfType<CamerasController>().SwitchLocation(true);
             Input.SetMouse(new Vector3(Screen.width / 2, Screen.height / 2, 0), false);
             DigitalRubyShared.FingersScript.Instance.Tap(Screen.width / 2, Screen.height / 2);
-            run.Frames(1);
         }
 
         // The served static data with a waiting phase of two seconds.
@@ -58,7 +56,7 @@ namespace Game.Tests
             {
                 run.ToMain();
                 run.Frames(1);
-                TapTournamentBuilding(run);
+                TapTournamentBuilding();
                 Assert.True(WindowObj(WindowNames.TOURNAMENT_ALL_LEAGUES).activeSelf);
                 AllLeaguesScript all = Window<AllLeaguesScript>(WindowNames.TOURNAMENT_ALL_LEAGUES);
                 Assert.Equal("I", Label(all, "division"));
@@ -81,7 +79,8 @@ namespace Game.Tests
                 {
                     Assert.Equal(run.Server.Players[ranked[i].UserId].Name, pool[i].name.text);
                     Assert.Equal((i + 1).ToString(), pool[i].position.text);
-                    Assert.Equal(i < 3 ? Storage.Instance.Get.circleSprites[i] : null, i < 3 ? pool[i].circel.sprite : null);
+                    if (i < 3)
+                        Assert.Same(Storage.Instance.Get.circleSprites[i], pool[i].circel.sprite);
                     Assert.Equal(i < 3 ? 1f : 0f, pool[i].circel.color.a);
                 }
                 Button fight = GameRun.Field<Button>(stats, "fightButton");
@@ -99,24 +98,21 @@ namespace Game.Tests
                 // The next open of the building goes to the table.
                 run.Me.Name = "Renamed";
                 UIController.Instance.Get.CloseWindow();
-                TapTournamentBuilding(run);
+                TapTournamentBuilding();
                 run.RunUntil(() => pool[ranked.FindIndex(m => m.UserId == run.Me.Id)].name.text == "Renamed", "table refreshed on open");
                 Assert.True(WindowObj(WindowNames.TOURNAMENT_STATISTICS).activeSelf);
                 run.AssertNoErrors("102", "104");
             }
         }
 
-        // Joins through the leagues window and lets the server's clock run into the fighting phase; the table is open after it.
-        static LeagueStatistics JoinToFighting(GameRun run)
+        // Joins through the leagues window; the table is open after it.
+        static LeagueStatistics Join(GameRun run)
         {
             run.ToMain();
             run.Frames(1);
-            TapTournamentBuilding(run);
+            TapTournamentBuilding();
             Window<AllLeaguesScript>(WindowNames.TOURNAMENT_ALL_LEAGUES).ToTournament();
             run.RunUntil(() => League.userTournament.id != 0, "joined");
-            run.Server.TimeShift = 3600;
-            UIController.Instance.Get.ActiveWindow(WindowNames.TOURNAMENT_STATISTICS);
-            run.RunUntil(() => League.userTournament.phase == 2, "fighting phase");
             return Window<LeagueStatistics>(WindowNames.TOURNAMENT_STATISTICS);
         }
 
@@ -127,7 +123,10 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                LeagueStatistics stats = JoinToFighting(run);
+                LeagueStatistics stats = Join(run);
+                run.Server.TimeShift = 3600;
+                UIController.Instance.Get.ActiveWindow(WindowNames.TOURNAMENT_STATISTICS);
+                run.RunUntil(() => League.userTournament.phase == 2, "fighting phase");
                 int gold = run.Me.Gold, glory = run.Me.Trophies;
                 stats.SearchFight();
                 run.RunUntil(() => WindowObj(WindowNames.PVP_ENEMY).activeSelf, "enemy preview");
@@ -160,9 +159,76 @@ namespace Game.Tests
 
                 Object.FindObjectOfType<BattleResultWindow>().OnOk();
                 run.RunUntil(() => WindowObj(WindowNames.TOURNAMENT_STATISTICS).activeSelf, "table again");
-                var pool = GameRun.Field<AutoPool<LeagueItem>>(Window<LeagueStatistics>(WindowNames.TOURNAMENT_STATISTICS), "autoPool");
+                stats = Window<LeagueStatistics>(WindowNames.TOURNAMENT_STATISTICS);
+                var pool = GameRun.Field<AutoPool<LeagueItem>>(stats, "autoPool");
                 int row = run.Server.Ranked(run.Me.Tournament).FindIndex(m => m.UserId == run.Me.Id);
                 run.RunUntil(() => pool[row].wins.text == me.AttacksWon.ToString() && pool[row].loses.text == me.AttacksLose.ToString(), "fight counted in the table");
+
+                // Wins against every other member stop the search; once every other member is fought the button is off.
+                Assert.True(GameRun.Field<Button>(stats, "fightButton").interactable);
+                me.AttacksWon = 9;
+                UIController.Instance.Get.ActiveWindow(WindowNames.TOURNAMENT_STATISTICS);
+                run.RunUntil(() => League.userTournament.members.Any(m => m.attacks_won == 9), "wins shown");
+                int searches = run.Log.Count(l => l.StartsWith("tournament_fight_search\n"));
+                stats.SearchFight();
+                run.Frames(5);
+                Assert.Equal(searches, run.Log.Count(l => l.StartsWith("tournament_fight_search\n")));
+                run.Me.Tournament.Members.ForEach(m => m.Fought = true);
+                UIController.Instance.Get.ActiveWindow(WindowNames.TOURNAMENT_STATISTICS);
+                run.RunUntil(() => !GameRun.Field<Button>(stats, "fightButton").interactable, "fight button off");
+                run.AssertNoErrors("104");
+            }
+        }
+
+        // J48 + J49: the awards window shows the stage, league and each place's reward; once the tournament has ended the
+        // building opens the reward for the player's place, which the server pays and which moves the player's league.
+        [Fact]
+        public void TournamentAwards_InfoThenClaimReward()
+        {
+            using (var run = new GameRun())
+            {
+                Join(run);
+                UIController.Instance.Get.ActiveWindow(WindowNames.TOURNAMENT_INFO);
+                run.Frames(1);
+                LeagueAwardsController awards = Window<LeagueAwardsController>(WindowNames.TOURNAMENT_INFO);
+                Assert.Equal("Waiting for opponents", awards.tournamentStage.text);
+                Assert.Matches(@"^(00:59:\d\d|01:00:00)$", awards.timer.text);
+                var info = GameRun.Field<LeagueIcoWithName>(awards, "info");
+                Assert.Equal(new[] { "BRONZE LEAGUE", "I" }, new[] { info.leagueName.text, info.division.text });
+                Assert.Equal(new[] { "5", "3", "1", "0" }, awards.ranks.Select(r => Label(r, "gems")));
+                Assert.Equal(new[] { "500", "300", "200", "50" }, awards.ranks.Select(r => Label(r, "gold")));
+
+                // The tournament ends with the player first and with 150 glory, which is the second division.
+                GameServer.Player me = run.Me;
+                me.Tournament.Members.First(m => m.UserId == me.Id).AttacksWon = 3;
+                me.Trophies = 150;
+                run.Server.TimeShift = 7200;
+                UIController.Instance.Get.ActiveWindow(WindowNames.TOURNAMENT_STATISTICS);
+                run.RunUntil(() => League.userTournament.phase == 3, "tournament ended");
+                UIController.Instance.Get.ActiveWindow(WindowNames.TOURNAMENT_INFO);
+                Assert.Equal("Tournament ends in", awards.tournamentStage.text);
+                int gold = me.Gold, gems = me.Gems;
+                UIController.Instance.Get.CloseWindow();
+
+                TapTournamentBuilding();
+                Assert.True(WindowObj(WindowNames.TOURNAMENT_REWARD).activeSelf);
+                LeagueRewardController reward = Window<LeagueRewardController>(WindowNames.TOURNAMENT_REWARD);
+                Assert.Equal(new[] { "1", "First place", "500", "5" },
+                    new[] { Label(reward, "curPlaceNumber"), Label(reward, "curPlaceName"), Label(reward, "goldAmount"), Label(reward, "crystalsAmount") });
+                Assert.Same(MainSceneStorage.GetLeaguePlaceBorder(1), GameRun.Field<Image>(reward, "placeBorder").sprite);
+                GameObject content = GameRun.Field<GameObject>(reward, "content");
+                Assert.False(content.activeSelf);
+                run.RunUntil(() => content.activeSelf, "reward claimed");
+                Assert.Null(me.Tournament);
+                Assert.Equal(new[] { gold + 500, gems + 5, 2 }, new[] { me.Gold, me.Gems, me.LeagueId });
+                Assert.Equal(new[] { me.Gold, 2 }, new[] { PlayerData.Instance.gold, PlayerData.Instance.leagueDivision });
+                Assert.Equal(new[] { "Bronze", "II" }, new[] { Label(reward, "leagueName"), Label(reward, "division") });
+
+                reward.CloseWindow();
+                TapTournamentBuilding();
+                Assert.True(WindowObj(WindowNames.TOURNAMENT_ALL_LEAGUES).activeSelf);
+                AllLeaguesScript all = Window<AllLeaguesScript>(WindowNames.TOURNAMENT_ALL_LEAGUES);
+                Assert.Equal(new[] { "II", "1000", "150" }, new[] { Label(all, "division"), Label(all, "curDivMaxReward"), Label(all, "curPoints") });
                 run.AssertNoErrors("104");
             }
         }

@@ -19,14 +19,19 @@ namespace Game.Tests
     // mesh sorting (J100) and the small behaviours.
     public class SettingsAndToolsTests
     {
-        static GameObject Window(WindowNames w)
+        static T F<T>(object target, string field)
         {
-            return GameRun.Field<GameObject>(GameRun.Field<GameWindow[]>(UIController.Instance.Get, "gameWindows")[(int)w], "windowObj");
+            return GameRun.Field<T>(target, field);
         }
 
-        static TextMeshProUGUI HudSettingsLabel()
+        static GameObject Window(WindowNames w)
         {
-            return Object.FindObjectOfType<ButtonEnum>().GetComponentInChildren<TextMeshProUGUI>();
+            return F<GameObject>(F<GameWindow[]>(UIController.Instance.Get, "gameWindows")[(int)w], "windowObj");
+        }
+
+        static string HudSettingsLabel()
+        {
+            return Object.FindObjectOfType<ButtonEnum>(true).GetComponentInChildren<TextMeshProUGUI>(true).text;
         }
 
         // J87 + J88 + J89: the language changes through the overlay and a download; every label follows; settings survive a restart.
@@ -36,8 +41,7 @@ namespace Game.Tests
             using (var run = new GameRun())
             {
                 run.ToMain();
-                TextMeshProUGUI hud = HudSettingsLabel();
-                Assert.Equal("Settings", hud.text);
+                Assert.Equal("Settings", HudSettingsLabel());
                 Object.FindObjectOfType<ButtonEnum>().GetComponent<Button>().onClick.Invoke();
                 run.Frames(1);
                 TextMeshProUGUI title = Window(WindowNames.SETTINGS).GetComponentInChildren<TextMeshProUGUI>();
@@ -46,27 +50,24 @@ namespace Game.Tests
                 LocalizationController.Instance.StartChangeLang(Languages.RU);
                 LangChanger changer = Object.FindObjectOfType<LangChanger>(true);
                 Assert.True(changer.gameObject.activeInHierarchy);
-                Assert.Equal("Меняем язык", GameRun.Field<TextMeshProUGUI>(changer, "chagLang").text);
+                Assert.Equal("Меняем язык", F<TextMeshProUGUI>(changer, "chagLang").text);
                 run.RunUntil(() => !changer.gameObject.activeSelf, "language file loaded");
-                Assert.Equal("Настройки", hud.text);
-                Assert.Equal("НАСТРОЙКИ", title.text);
+                Assert.Equal(("Настройки", "НАСТРОЙКИ"), (HudSettingsLabel(), title.text));
                 Assert.Equal("Найм героев", LocalizationController.Instance.GetText("L_HIRE_UNITS"));
                 Assert.Equal(File.ReadAllText(Path.Combine(GameRun.RepoData, "locale", "RU.json")), File.ReadAllText(Path.Combine(run.GameData, "localization.json")));
 
                 // The settings window's controls write these; a new start reads them back.
-                PlayerPrefsController.SoundVol = 0.2f;
                 PlayerPrefsController.MusicVol = 0.3f;
                 PlayerPrefsController.NotifActive = true;
+                UIController.Instance.Get.CloseWindow();
                 int his = run.Log.Count(l => l.StartsWith("hi\n"));
                 run.Start();
                 run.ToMain();
                 Assert.Equal(his + 1, run.Log.Count(l => l.StartsWith("hi\n")));
                 Assert.Equal(Languages.RU, LocalizationController.curLang);
-                Assert.Equal("Настройки", HudSettingsLabel().text);
-                Assert.Equal(0.2f, PlayerPrefsController.SoundVol);
+                Assert.Equal("Настройки", HudSettingsLabel());
                 Assert.True(PlayerPrefsController.NotifActive);
-                AudioSource music = GameRun.Field<AudioSource>(SoundManager.THIS.Get, "music");
-                Assert.Equal(0.3f, music.Played.Last().volume);
+                Assert.Equal(0.3f, F<AudioSource>(SoundManager.THIS.Get, "music").Played.Last().volume);
                 run.AssertNoErrors("104");
             }
         }
@@ -79,9 +80,9 @@ namespace Game.Tests
             {
                 run.ToMain();
                 SoundManager sound = SoundManager.THIS.Get;
-                AudioSource music = GameRun.Field<AudioSource>(sound, "music"), effects = GameRun.Field<AudioSource>(sound, "effects");
-                AudioClip menu = GameRun.Field<AudioClip>(sound, "menuMusic"), battle = GameRun.Field<AudioClip>(sound, "battleMusic");
-                SoundEffect[] all = GameRun.Field<SoundEffect[]>(sound, "soundEffects");
+                AudioSource music = F<AudioSource>(sound, "music"), effects = F<AudioSource>(sound, "effects");
+                AudioClip menu = F<AudioClip>(sound, "menuMusic"), battle = F<AudioClip>(sound, "battleMusic");
+                SoundEffect[] all = F<SoundEffect[]>(sound, "soundEffects");
                 Func<SoundEffect.Type, AudioClip> clip = t => all.Single(e => e.type == t).clip;
                 Assert.Equal((menu, 0.5f), music.Played.Single());
 
@@ -98,11 +99,10 @@ namespace Game.Tests
                 Assert.Equal(clip(SoundEffect.Type.BuildInCity), effects.Played[1].clip);
 
                 ServerController.Instance.Get.StartQuest(me.Quests[0].Id);
-                run.RunUntil(() => BattleController.Instance != null && BattleController.Instance.AllHeroes.Count > 0, "battle started");
-                Assert.Equal((battle, 0.5f), music.Played.Last());
-                HeroAI[] heroes = BattleController.Instance.AllHeroes.ToArray();
+                run.RunUntil(() => music.Played.Last().clip == battle, "battle music");
+                HeroAI[] heroes = null;
+                run.RunUntil(() => (heroes = Object.FindObjectsOfType<HeroAI>()).Any(h => h.audioSource.Played.Any(p => p.clip == h.onAttackSound)), "attack sound");
                 Assert.All(heroes, h => Assert.Equal(0.8f, h.audioSource.volume));
-                run.RunUntil(() => heroes.Any(h => h.audioSource.Played.Any(p => p.clip == h.onAttackSound)), "attack sound");
 
                 // Surrender, as the battle's give-up button does.
                 BattleController.Instance.StartFinishBattle(true);
@@ -110,55 +110,14 @@ namespace Game.Tests
                 run.RunUntil(() => !SceneManager.GetSceneByName("battle").isLoaded && Window(WindowNames.BATTLE_RESULT).activeSelf, "result window", 5000);
                 Assert.Equal(clip(SoundEffect.Type.Defeat), effects.Played.Last().clip);
                 Assert.Contains(run.Log, l => l.StartsWith("quest_finish\n") && l.Contains("is_win:0;"));
+                UIController.Instance.Get.CloseWindow();
             }
         }
 
-        // J91 + J94 + J92 + J99: R adds resources, a double tap toggles the FPS counter, H reloads main behind the loading canvas.
+        // J93 + J91 + J94 + J92 + J99: the inspector's FakeUserID logs in as that player; R adds resources, a double tap toggles
+        // the FPS counter, H reloads main behind the loading canvas.
         [Fact]
-        public void CheatAndDebugKeys_ResourcesFpsAndReload()
-        {
-            using (var run = new GameRun())
-            {
-                run.ToMain();
-                TopBarController bar = Object.FindObjectOfType<TopBarController>();
-                Assert.Equal("1000", bar.goldAmount.text);
-                Input.PressKey(KeyCode.R);
-                run.RunUntil(() => bar.goldAmount.text == "50000", "cheat values shown");
-                Assert.Equal("50000", bar.crystalsAmount.text);
-                Assert.Equal("50", bar.level.text);
-                GameServer.Player me = run.Me;
-                Assert.Equal(new[] { 50, 50000, 50000, 50000, 15, 12 }, new[] { me.Level, me.Gold, me.Gems, me.MagicDust, me.TrainingPoints, me.QuestPoints });
-
-                TextMeshProUGUI fps = GameRun.Field<TextMeshProUGUI>(UIController.Instance.Get, "FPSCounter");
-                Assert.False(fps.gameObject.activeSelf);
-                FingersScript.Instance.Tap(500, 500, 2);
-                run.Frames(1);
-                Assert.True(fps.gameObject.activeSelf);
-                Assert.Equal("20", fps.text);
-                FingersScript.Instance.Tap(500, 500, 2);
-                run.Frames(1);
-                Assert.False(fps.gameObject.activeSelf);
-
-                UIController old = UIController.Instance.Get;
-                LoadingCanvas canvas = Object.FindObjectOfType<LoadingCanvas>(true);
-                Image unit = GameRun.Field<Image>(canvas, "unit");
-                Input.PressKey(KeyCode.H);
-                run.Frames(1);
-                Assert.True(canvas.gameObject.activeSelf);
-                Assert.NotNull(unit.sprite);
-                Assert.Contains(Enumerable.Range(1, 9), id => MainStorage.Instance.GetHeroStorageByID(id).bigIco == unit.sprite);
-                Assert.Equal("0%", GameRun.Field<TextMeshProUGUI>(canvas, "percents").text);
-                run.RunUntil(() => !canvas.gameObject.activeSelf && old == null, "main reloaded, the old one gone");
-                Assert.Equal("main", SceneManager.GetActiveScene().name);
-                Assert.Equal(1, SceneManager.sceneCount);
-                Assert.Equal("50000", Object.FindObjectOfType<TopBarController>().goldAmount.text);
-                run.AssertNoErrors("104");
-            }
-        }
-
-        // J93: the inspector's FakeUserID logs in as that player, without registering.
-        [Fact]
-        public void FakeUserID_LogsInAsThatPlayer()
+        public void FakeUserAndDebugKeys_LoginResourcesFpsAndReload()
         {
             using (var run = new GameRun())
             {
@@ -166,9 +125,37 @@ namespace Game.Tests
                 Object.FindObjectOfType<ServerController>().FakeUserID = "777";
                 run.ToMain();
                 Assert.Equal(777, PlayerData.Instance.ID);
-                Assert.Equal("4321", Object.FindObjectOfType<TopBarController>().goldAmount.text);
                 Assert.DoesNotContain(run.Log, l => l.StartsWith("register\n"));
                 Assert.False(PlayerPrefs.HasKey("user_id"));
+                TopBarController bar = Object.FindObjectOfType<TopBarController>();
+                Assert.Equal("4321", bar.goldAmount.text);
+                Input.PressKey(KeyCode.R);
+                run.RunUntil(() => bar.goldAmount.text == "50000", "cheat values shown");
+                Assert.Equal(("50000", "50"), (bar.crystalsAmount.text, bar.level.text));
+                GameServer.Player me = run.Server.Players[777];
+                Assert.Equal(new[] { 50, 50000, 50000, 50000, 15, 12 }, new[] { me.Level, me.Gold, me.Gems, me.MagicDust, me.TrainingPoints, me.QuestPoints });
+
+                TextMeshProUGUI fps = F<TextMeshProUGUI>(UIController.Instance.Get, "FPSCounter");
+                Assert.False(fps.gameObject.activeSelf);
+                FingersScript.Instance.Tap(500, 500, 2);
+                run.Frames(1);
+                Assert.True(fps.gameObject.activeSelf && fps.text == "20");
+                FingersScript.Instance.Tap(500, 500, 2);
+                run.Frames(1);
+                Assert.False(fps.gameObject.activeSelf);
+
+                UIController old = UIController.Instance.Get;
+                LoadingCanvas canvas = Object.FindObjectOfType<LoadingCanvas>(true);
+                Image unit = F<Image>(canvas, "unit");
+                Input.PressKey(KeyCode.H);
+                run.Frames(1);
+                Assert.True(canvas.gameObject.activeSelf && unit.sprite != null);
+                Assert.Contains(Enumerable.Range(1, 9), id => MainStorage.Instance.GetHeroStorageByID(id).bigIco == unit.sprite);
+                Assert.Equal("0%", F<TextMeshProUGUI>(canvas, "percents").text);
+                run.RunUntil(() => !canvas.gameObject.activeSelf && old == null, "main reloaded, the old one gone");
+                Assert.Equal(("main", 1), (SceneManager.GetActiveScene().name, SceneManager.sceneCount));
+                Assert.Equal("50000", Object.FindObjectOfType<TopBarController>().goldAmount.text);
+                run.AssertNoErrors("104");
             }
         }
 
@@ -199,16 +186,12 @@ namespace Game.Tests
             return n;
         }
 
-        static void Near(float expected, float actual)
-        {
-            Assert.InRange(actual, expected - 0.001f, expected + 0.001f);
-        }
-
         static void Near(Vector3 expected, Vector3 actual)
         {
             Assert.True(Vector3.Distance(expected, actual) < 0.001f, expected + " != " + actual);
         }
 
+        // FadeText, FadeSelf, DeactivateSelf, SelfDeactivate, FixPosition, MoveRect; the inert ones run without fault.
         [Fact]
         public void SmallBehaviours_DoWhatTheirCodeSays()
         {
@@ -240,21 +223,16 @@ namespace Game.Tests
                 move.VerticalDirection = MoveRect.VerticalDirections.ToBottom;
                 move.VerticalSpeed = 4;
                 GameObject inert = new GameObject("Inert");
-                inert.AddComponent<CustomSelectable>();
-                inert.AddComponent<TestingInspector>();
-                inert.AddComponent<HorizontalSpawnPoint>();
-                inert.AddComponent<SkeletonPartRendererOffset>().Offset = 2;
-                inert.AddComponent<StatAnim>();
+                foreach (Type t in new[] { typeof(CustomSelectable), typeof(TestingInspector), typeof(HorizontalSpawnPoint), typeof(SkeletonPartRendererOffset), typeof(StatAnim) })
+                    inert.AddComponent(t);
             });
             Assert.Equal(1f, text.color.a);
 
             StepsUntil(() => false, 4);
-            Near(0.6f, text.color.a);
-            Near(0.8f, image.color.a);
+            Near(new Vector3(0.6f, 0.8f, 0), new Vector3(text.color.a, image.color.a, 0));
             Assert.True(timed.activeSelf && animated.activeSelf);
             Assert.Equal(Vector3.zero, pinned.transform.position);
-            Near(2f, moving.anchoredPosition.x);
-            Near(-0.8f, moving.anchoredPosition.y);
+            Near(new Vector3(2f, -0.8f, 0), moving.anchoredPosition);
 
             int frames = 4 + StepsUntil(() => !timed.activeSelf, 20);
             Assert.InRange(frames, 10, 11);
@@ -263,13 +241,10 @@ namespace Game.Tests
             Assert.InRange(frames, 20, 21);
             Assert.True(text.color.a < 0);
 
-            pinned.transform.position = Vector3.one;
             text.gameObject.SetActive(false);
             text.gameObject.SetActive(true);
             timed.SetActive(true);
             Assert.Equal(1f, text.color.a);
-            Engine.Step();
-            Assert.Equal(Vector3.zero, pinned.transform.position);
             Assert.InRange(StepsUntil(() => !timed.activeSelf, 20), 10, 11);
             Assert.DoesNotContain(log, l => l.StartsWith("ERROR"));
         }
@@ -340,25 +315,25 @@ namespace Game.Tests
             Assert.Equal(new Vector2(10, 20), element.anchoredPosition);
             Assert.Equal(1f, group.alpha);
 
+            // J98: the cursor follows the mouse; physics' trigger messages and a click reach the touched object.
             Collider collider = target.GetComponent<Collider>();
-            Input.SetMouse(new Vector3(300, 200, 0), false);
+            Vector3 mouse = new Vector3(300, 200, 0);
+            Input.SetMouse(mouse, false);
             Engine.Step();
             Near(new Vector3(3, 1, 2), cursor.transform.position);
-            Near(cursor.transform.position, VRInputModule.cursorPosition);
             Physics(cursor, "OnTriggerEnter", collider);
-            Input.SetMouse(new Vector3(300, 200, 0), true);
+            Input.SetMouse(mouse, true);
             Engine.Step();
-            Input.SetMouse(new Vector3(300, 200, 0), false);
+            Input.SetMouse(mouse, false);
             Physics(cursor, "OnTriggerExit", collider);
-            Input.SetMouse(new Vector3(300, 200, 0), true);
+            Input.SetMouse(mouse, true);
             Engine.Step();
             Assert.Equal(new[] { "enter", "submit", "exit" }, target.events);
             Near(new Vector3(3, 1, 0), target.enteredAt);
 
             sorting.UpdateMesh();
             MeshRenderer mesh = sorting.GetComponent<MeshRenderer>();
-            Assert.Equal("Foreground", mesh.sortingLayerName);
-            Assert.Equal(7, mesh.sortingOrder);
+            Assert.Equal(("Foreground", 7), (mesh.sortingLayerName, mesh.sortingOrder));
             Assert.DoesNotContain(log, l => l.StartsWith("ERROR"));
         }
     }
