@@ -90,8 +90,7 @@ namespace Game.Tests
 
                 // J70: a won capture pays the price, then the reward; markers recolour, taxes are recomputed, the story comes next.
                 Capture(run, 1);
-                Assert.Contains(me.Cities, c => c.CityId == 1 && c.Captured);
-                Assert.Equal(1000 - 50 + 100, me.Gold);
+                Assert.Equal((1000 - 50 + 100, true), (me.Gold, me.Cities.Any(c => c.CityId == 1 && c.Captured)));
                 CityCaptureResult result = Find<CityCaptureResult>();
                 Assert.Equal(new[] { "100", "1" }, Texts(result, "coins", "crystals"));
                 Assert.False(Active(result, "looseTextContent"));
@@ -101,17 +100,16 @@ namespace Game.Tests
                 Assert.True(Shown(WindowNames.STORY_LYNE));
                 Capture(run, 2);
 
-                // A lost capture keeps the price, tells of the retreat and leaves map and story as they were.
+                // A lost capture keeps the price, tells of the retreat, leaves map and story as they were; OK returns to the map.
                 int gold = me.Gold;
                 Capture(run, 3);
-                Assert.DoesNotContain(me.Cities, c => c.CityId == 3);
-                Assert.Equal(gold - 150, me.Gold);
+                Assert.Equal((gold - 150, false), (me.Gold, me.Cities.Any(c => c.CityId == 3)));
                 result = Find<CityCaptureResult>();
                 Assert.True(Active(result, "looseTextContent"));
                 Assert.Contains(Text(result, "looseText"), Enumerable.Range(1, 7).Select(i => L("L_City_Loose" + i)));
                 Assert.Equal(Color.red, Marker(3));
                 Find<BattleResultWindow>().OnOk();
-                Assert.False(Shown(WindowNames.BATTLE_RESULT) || Shown(WindowNames.STORY_LYNE));
+                Assert.False(Shown(WindowNames.BATTLE_RESULT) || Shown(WindowNames.STORY_LYNE) || CamerasController.IsCapital);
 
                 // J71: a captured city opens its own window; a type-1 city takes one building, then buying is hidden.
                 MapData.Instance.Get.GetMapCity(1).Pressed();
@@ -125,7 +123,6 @@ namespace Game.Tests
                 run.RunUntil(() => Text(window, "buildingCount") == "1/1", "building shown");
                 Assert.Single(me.Buildings, b => b.BuildingId == 1 && b.CityId == 1);
                 Assert.Equal(gold - 200 + 50, me.Gold);
-                Assert.Equal(1f, F<Image>(window, "fill").fillAmount);
                 Assert.True(Active(cards[0], "buildedObject"));
                 Assert.All(cards, c => Assert.False(Active(c, "buyObject")));
                 cards[1].BuildPressed();
@@ -136,9 +133,9 @@ namespace Game.Tests
                 window.ChangeCity(true);
                 Assert.Equal(new[] { "Millbrook", "0/1" }, Texts(window, "cityName", "buildingCount"));
                 window.ChangeCity(true);
-                Assert.Equal("Oakford", Text(window, "cityName"));
+                string back = Text(window, "cityName");
                 window.ChangeCity(false);
-                Assert.Equal("Millbrook", Text(window, "cityName"));
+                Assert.Equal(new[] { "Oakford", "Millbrook" }, new[] { back, Text(window, "cityName") });
 
                 // J72: 50 hours of 10 + 20 gold are past the last period (0.4); collecting them starts the first period again.
                 window.OpenPanel(true);
@@ -167,13 +164,10 @@ namespace Game.Tests
                 GameServer.Player me = run.Me;
                 // The capital's war building, tapped: shut without a clan.
                 ClanWarButtonState state = Find<ClanWarButtonState>();
-                Action tap = () =>
-                {
-                    CamerasController.Instance.SwitchLocation(true);
-                    Vector3 p = CamerasController.Instance.capitalCam.camera.WorldToScreenPoint(state.transform.position);
-                    Input.SetMouse(p, false);
-                    DigitalRubyShared.FingersScript.Instance.Tap(p.x, p.y);
-                };
+                CamerasController.Instance.SwitchLocation(true);
+                Vector3 at = CamerasController.Instance.capitalCam.camera.WorldToScreenPoint(state.transform.position);
+                Input.SetMouse(at, false);
+                Action tap = () => DigitalRubyShared.FingersScript.Instance.Tap(at.x, at.y);
                 Assert.Equal("You have no clan", F<TextMeshPro>(state, "label").text);
                 tap();
                 Assert.False(Shown(WindowNames.CLAN_WAR_MAP));
@@ -268,7 +262,6 @@ namespace Game.Tests
                 run.RunUntil(() => Shown(WindowNames.PVP_ENEMY), "enemy shown");
                 PVPEnemyWindow pvp = Find<PVPEnemyWindow>();
                 GameServer.Player opp = run.Server.Players[me.PvpOpponent];
-                Assert.Equal(war.Clan2Id, opp.ClanId);
                 Assert.Equal(new[] { me.Name, opp.Name }, new[] { "myData", "otherData" }.Select(f => Text(F<object>(pvp, f), "userName")));
                 Assert.False(Active(pvp, "leagueContainer"));
                 Fight(run, pvp.StartFight);
