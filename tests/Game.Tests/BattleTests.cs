@@ -269,8 +269,8 @@ namespace Game.Tests
                 {
                     HeroAI h = Mine.Single(x => x.HeroID == id && !x.isClone);
                     // Basic: the class aims its own rig at the target; the hit takes its damage (doubled when the 0..99 double-hit
-                    // roll is 0, even at no chance).
-                    run.RunUntil(() => h.inAction && !h.AttackHighlight, h.name + " basic attack");
+                    // roll is 0, even at no chance; a counter-attack, rolled the same way, may strike an ally who healed).
+                    run.RunUntil(() => h.inAction && !h.AttackHighlight && h.CurrentTarget == enemy, h.name + " basic attack");
                     float dealt = Dealt(run, () => !h.inAction);
                     Near(h.HeroHits[0].Damage * (dealt > h.HeroHits[0].Damage * 1.5f ? 2 : 1), dealt, h.name);
                     switch (h)
