@@ -92,9 +92,8 @@ public class Dwarf : HeroAI
         var ha = HeroHits[(int)hitID];
         var t = BattleController.Instance.GetTeam(TeamID, true);
         List<HeroAI> targets = t.teamHeroes;
-        Hit h = ha;
-        // If Hit is a reference type, h and ha are the same object, so halving here also halves
-        // the main target's hit.
+        // The other targets take half of a copy; the main target keeps the full hit.
+        Hit h = ha.Copy();
         h.Damage = h.Damage / 2;
         if (CurrentTarget != null)
         {

@@ -94,6 +94,11 @@ public class HeroAI : MonoBehaviour
 		public GameObject Projectile;
 
 		public Buff SkillBuff { get; set; }
+
+		public Hit Copy()
+		{
+			return (Hit)MemberwiseClone();
+		}
 	}
 
 	[Serializable]

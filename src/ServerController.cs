@@ -311,7 +311,7 @@ public class ServerController : MonoBehaviour {
             dataParser.ParsePlayerData (js["user_model"]);
             var parsedUnit = dataParser.ParseUnitUpdate (js["user_unit"]);
             DataParser.OnUnitsUpdated.Invoke ();
-            OnUnitUpdated.Invoke (parsedUnit);
+            OnUnitUpdated?.Invoke (parsedUnit);
         }
     }
 
@@ -570,7 +570,8 @@ public class ServerController : MonoBehaviour {
         if (!CheckError (m)) {
             var js = SimpleJSON.JSONNode.Parse (m);
             dataParser.ParseUserData (js["user_model"]);
-            var clanList = js["clans_list"];
+            dataParser.ParseSearchClansList (js["clans_list"]);
+            OnClansFounded?.Invoke ();
         }
     }
 
@@ -910,7 +911,7 @@ public class ServerController : MonoBehaviour {
             dataParser.ParsePlayerData (js["user_model"]);
             var parsedUnit = dataParser.ParseUnitUpdate (js["user_unit"]);
             DataParser.OnUnitsUpdated.Invoke ();
-            OnUnitUpdated.Invoke (parsedUnit);
+            OnUnitUpdated?.Invoke (parsedUnit);
             if(TrainingWindow.Instance != null)
                 TrainingWindow.Instance.ResetActiveElement();
         }

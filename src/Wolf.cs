@@ -61,9 +61,8 @@ public class Wolf : HeroAI
         Hit hit = HeroHits[(int)hitID];
 
         List<HeroAI> teamList = BattleController.Instance.GetTeam(TeamID, true).teamHeroes;
-        // Hit is copied by reference or by value depending on its kind. If it is a class, halving
-        // this copy also halves the main hit.
-        Hit arealHit = hit;
+        // The other targets take half of a copy; the main target keeps the full hit.
+        Hit arealHit = hit.Copy();
         arealHit.Damage /= 2;
 
         if (CurrentTarget != null)

@@ -183,7 +183,7 @@ namespace UnityEngine
             go.tr = new Transform { gameObj = go };
             go.components.Add(go.tr);
             go.asset = assetMode;
-            go.scene = assetMode ? null : target ?? SceneManager.active;
+            go.sceneData = assetMode ? null : target ?? SceneManager.active;
             objects.Add(go);
             createdGos?.Add(go);
         }
@@ -199,7 +199,7 @@ namespace UnityEngine
 
         internal static void SetTree(GameObject go, SceneData scene, bool asset)
         {
-            go.scene = scene;
+            go.sceneData = scene;
             go.asset = asset;
             foreach (Transform t in go.tr.children)
                 SetTree(t.gameObj, scene, asset);
@@ -670,8 +670,9 @@ namespace UnityEngine
                 return Child(owner, name);
             if (typeof(Component).IsAssignableFrom(ft))
             {
+                // A scene's references point into its own scene first, as a scene file's do.
                 if (ft.Assembly != engineAsm)
-                    return prefab ? null : Find(ft, true);
+                    return prefab ? null : Array.Find(FindAll(ft, true), o => ((Component)o).gameObj.sceneData == owner.sceneData) ?? Find(ft, true);
                 if (ft.IsAbstract || ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour))
                     return null;
                 return Child(owner, name).AddComponent(ft);

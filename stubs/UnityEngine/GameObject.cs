@@ -11,7 +11,7 @@ namespace UnityEngine
         internal Transform tr;
         internal bool active = true;
         internal bool asset;
-        internal SceneData scene;
+        internal SceneData sceneData;
 
         public GameObject() : this("New Game Object")
         {
@@ -28,6 +28,11 @@ namespace UnityEngine
         public Transform transform
         {
             get { return tr; }
+        }
+
+        public Scene scene
+        {
+            get { return new Scene { data = sceneData }; }
         }
 
         public string tag { get; set; } = "Untagged";

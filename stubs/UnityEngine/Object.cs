@@ -79,9 +79,9 @@ namespace UnityEngine
             return (T)Engine.Find(typeof(T), includeInactive);
         }
 
-        public static T[] FindObjectsOfType<T>() where T : Object
+        public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object
         {
-            return Array.ConvertAll(Engine.FindAll(typeof(T)), o => (T)o);
+            return Array.ConvertAll(Engine.FindAll(typeof(T), includeInactive), o => (T)o);
         }
 
         public static T Instantiate<T>(T original) where T : Object

@@ -34,6 +34,26 @@ namespace UnityEngine.SceneManagement
         {
             get { return data != null && SceneManager.loaded.Contains(data); }
         }
+
+        public static bool operator ==(Scene a, Scene b)
+        {
+            return a.data == b.data;
+        }
+
+        public static bool operator !=(Scene a, Scene b)
+        {
+            return a.data != b.data;
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Scene s && s == this;
+        }
+
+        public override int GetHashCode()
+        {
+            return data == null ? 0 : data.GetHashCode();
+        }
     }
 
     public static class SceneManager
@@ -159,7 +179,7 @@ namespace UnityEngine.SceneManagement
             if (s == null || !loaded.Remove(s))
                 return;
             foreach (GameObject go in Engine.objects.ToArray())
-                if (!go.destroyed && go.scene == s && go.tr.parentT == null)
+                if (!go.destroyed && go.sceneData == s && go.tr.parentT == null)
                     Engine.DestroyNow(go);
             if (active == s)
                 active = loaded.Count > 0 ? loaded[0] : null;

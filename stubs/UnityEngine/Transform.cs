@@ -121,7 +121,7 @@ namespace UnityEngine
             if (parent == null)
                 return;
             parent.children.Add(this);
-            Engine.SetTree(gameObj, parent.gameObj.scene, parent.gameObj.asset);
+            Engine.SetTree(gameObj, parent.gameObj.sceneData, parent.gameObj.asset);
         }
 
         internal static void Upgrade(GameObject go)

@@ -46,7 +46,7 @@ namespace Game.Tests
             Assert.True(Math.Abs(actual - expected) <= expected * 0.03f + 0.5f, what + ": " + actual + " != " + expected);
         }
 
-        // The server gives the player these heroes on the first cells and quests 1 and 2 in group 1; the client gets the heroes in
+        // The server gives the player these heroes on the first cells and quests 2 and 3 in group 1 (cities 2 and 3 hold three defenders); the client gets the heroes in
         // the reply to a team save, as the team editor sends it.
         static GameRun Boot(int questPoints, params int[] unitIds)
         {
@@ -58,7 +58,7 @@ namespace Game.Tests
                 run.Server.AddUnit(me, unitIds[i], 1, i);
             me.Quests.RemoveAll(q => q.GroupId == 1);
             for (int i = 1; i <= 2; i++)
-                me.Quests.Add(new GameServer.UserQuest { Id = run.Server.NextId(), QuestId = i, GroupId = 1, RewardGold = 60 * i, RewardGems = i });
+                me.Quests.Add(new GameServer.UserQuest { Id = run.Server.NextId(), QuestId = i + 1, GroupId = 1, RewardGold = 60 * i, RewardGems = i });
             me.QuestPoints = questPoints;
             me.TeamSlots = unitIds.Length;
             ServerController.Instance.Get.SaveUnitPotions();
@@ -208,7 +208,8 @@ namespace Game.Tests
         }
 
         // J41 + J34 for the other battle types (their own fights are tested with their jobs): each loads its level by type id,
-        // shows the unit counter only against NPCs, and its end (here a surrender) is reported with its type's command.
+        // shows the unit counter only against NPCs, and its end is reported with its type's command: the starting team wins
+        // city 1 by itself, the others surrender.
         [Fact]
         public void EveryBattleType_LoadsItsLevelAndReportsItsEnd()
         {
@@ -219,7 +220,7 @@ namespace Game.Tests
                 run.RunUntil(() => PlayerData.Instance.otherUser.userData != null, "opponent profile");
                 var types = new (BattleType type, int level, string report, string sent)[]
                 {
-                    (BattleType.CITY_CAPTURE, 2, "city_capture_finish", "is_win:0;stats_sum:10;"), (BattleType.RUSH, 1, "rush_fight_finish", "opponent_id:1;is_win:0;"),
+                    (BattleType.CITY_CAPTURE, 2, "city_capture_finish", "is_win:1;stats_sum:10;"), (BattleType.RUSH, 1, "rush_fight_finish", "opponent_id:1;is_win:0;"),
                     (BattleType.LEAGUE, 1, "tournament_fight_finish", "opponent_id:1;is_win:0;"), (BattleType.CLAN_WAR, 1, "clan_war_fight_finish", "opponent_id:1;is_win:0;"),
                     (BattleType.RAID_PERSONAL, 1, "raid_personal_finish", "hp:"), (BattleType.RAID_CLAN, 0, "raid_(clan|personal)_finish", "hp:")
                 };
@@ -234,7 +235,8 @@ namespace Game.Tests
                     run.RunUntil(() => B != null && B.AllHeroes.Count > 0, t.type + " battle");
                     Assert.Equal(t.level, LevelInfo.Instance.LevelID);
                     Assert.Equal(t.type == BattleType.CITY_CAPTURE, BattleInterface.Instance.MyTeamUI.RaidInfoPanel.gameObject.activeSelf);
-                    B.StartFinishBattle(true);
+                    if (t.type != BattleType.CITY_CAPTURE)
+                        B.StartFinishBattle(true);
                     run.RunUntil(() => reports() > before && !SceneManager.GetSceneByName("battle").isLoaded, t.report);
                     Assert.Contains(t.sent, run.Log.Last(l => Regex.IsMatch(l, "^" + t.report + "\n")));
                 }
@@ -270,9 +272,13 @@ namespace Game.Tests
                     HeroAI h = Mine.Single(x => x.HeroID == id && !x.isClone);
                     // Basic: the class aims its own rig at the target; the hit takes its damage (doubled when the 0..99 double-hit
                     // roll is 0, even at no chance; a counter-attack, rolled the same way, may strike an ally who healed).
+                    // Its hit pops up as its damage type: magical for the INT classes, physical for the rest.
                     run.RunUntil(() => h.inAction && !h.AttackHighlight && h.CurrentTarget == enemy, h.name + " basic attack");
-                    float dealt = Dealt(run, () => !h.inAction);
+                    StatType hitType = h is Goddess || h is Witch ? StatType.MagicDamage : StatType.PhysicalDamge;
+                    int popped = 0;
+                    float dealt = Dealt(run, () => (popped = Math.Max(popped, Popups(hitType))) >= 0 && !h.inAction);
                     Near(h.HeroHits[0].Damage * (dealt > h.HeroHits[0].Damage * 1.5f ? 2 : 1), dealt, h.name);
+                    Assert.True(popped > 0, h.name + " pops up " + hitType);
                     switch (h)
                     {
                         case Archer a: Near(at, a.ArrowTarget.position); Near(at + Vector3.up, Object.FindObjectOfType<Projectile>().transform.position); break;
@@ -320,7 +326,8 @@ namespace Game.Tests
                         Assert.True(B.myTeamData.gravestones.ContainsKey(fallen.GridIndex));
                     }
 
-                    // Ultimate (J38, J39: the splash pauses the hero, then lets it go; J43: the Traveler's camera move).
+                    // Ultimate (J38, J39: the splash pauses the hero, then lets it go; J43: the Traveler's camera move); an area wave
+                    // hits its main target as hard on every cast.
                     bool frozen = false, travelerCam = false;
                     Animator cam = BattleCamera.Instance.animator;
                     dealt = Cast(run, h, true, () =>
@@ -330,6 +337,8 @@ namespace Game.Tests
                     });
                     Assert.True(frozen && !h.Freezed && h.animator.enabled);
                     Near(h.HeroHits[2].Damage + (h is Cowboy || h is Traveler ? h.HeroHits[3].Damage : 0), dealt, h.name);
+                    if (h is Dwarf || h is Wolf)
+                        Near(dealt, Cast(run, h, true), h.name + " again");
                     switch (h)
                     {
                         case Archer a: Near(root, a.MoveTarget.position); break;
@@ -340,11 +349,13 @@ namespace Game.Tests
                             HeroAI revived = Mine.Single(x => x is Knight);
                             Assert.Equal(fallen.GridIndex, revived.GridIndex);
                             Assert.Equal(revived.RefHealth * g.UltimateAttackData.Damage, revived.Health);
+                            Assert.InRange(revived.Health, 1, revived.RefHealth);
                             Assert.False(B.myTeamData.gravestones.ContainsKey(fallen.GridIndex));
                             break;
                         case Witch w:
                             HeroAI clone = Mine.Single(x => x.isClone);
                             Assert.Equal(clone.RefHealth * w.UltimateAttackData.Damage, clone.Health);
+                            Assert.InRange(clone.Health, 1, clone.RefHealth);
                             break;
                     }
                 }

@@ -207,6 +207,8 @@ namespace Game.Tests
             Object.FindObjectOfType<CapitalSpecificTriggers>().OpenClanCapitaButton();
             ClanSearchWindow search = Win<ClanSearchWindow>(CLAN_SEARCH);
             Assert.Equal((true, "01"), (Shown(CLAN_SEARCH), Shows(F<GameObject[]>(search, "clanProfileButtons"))));
+            ServerController.Instance.Get.ClanList();
+            run.RunUntil(() => search.GetComponentsInChildren<ClanSearchCard>().Length == 2, "two clans listed");
             search.SendClanSearch();
             run.RunUntil(() => search.GetComponentsInChildren<ClanSearchCard>().Length == 2, "two clans found");
             ClanSearchCard[] cards = search.GetComponentsInChildren<ClanSearchCard>();

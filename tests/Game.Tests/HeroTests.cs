@@ -135,15 +135,16 @@ namespace Game.Tests
                 run.Frames(10);
                 Assert.Equal(0f, menu.transform.localScale.x);
 
+                // On a fresh start no window that listens for unit updates has opened yet.
+                slots[0].ShowContextMenu();
+                menu.LevelUP();
+                run.RunUntil(() => Units.Single(u => u.ID == first.ID).level == 2 && On(me, first).Level == 2, "first hero at level 2");
+
                 slots[1].ShowContextMenu();
                 menu.OpenProfile();
                 Assert.True(Shown(WindowNames.HERO_PROFILE));
                 Assert.Equal((second.UnitName, 0f), (Find<HeroProfile>().heroName.text, menu.transform.localScale.x));
                 UIController.Instance.Get.CloseWindow();
-
-                slots[0].ShowContextMenu();
-                menu.LevelUP();
-                run.RunUntil(() => Units.Single(u => u.ID == first.ID).level == 2 && On(me, first).Level == 2, "first hero at level 2");
                 slots[0].ShowContextMenu();
                 Assert.True(upButtons[1].activeSelf && !upButtons[0].activeSelf);
                 menu.ClassUP();

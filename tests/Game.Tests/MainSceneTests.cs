@@ -61,6 +61,16 @@ namespace Game.Tests
             return run.Server.T("islands")[index]["city"].AsArray().Select(c => (int)c["id"]).ToArray();
         }
 
+        // A reloaded main scene uses its own objects: its dialog opens and its arrow points at the island's first open city.
+        static void AssertWiredToItself(int firstCity)
+        {
+            DialogueWindow dialogue = GameRun.Field<DialogueWindow>(MessageController.Instance, "dialogueWindow");
+            MessageController.Instance.ShowDialogue("Title", "Text", () => { });
+            Assert.True(dialogue != null && dialogue.gameObject.activeInHierarchy);
+            MessageController.Instance.CloseDialogues();
+            Assert.Same(MapData.Instance.Get.GetMapCity(firstCity).transform, GameRun.Field<Transform>(Object.FindObjectOfType<ArrowController>(), "targetCity"));
+        }
+
         static void Relogin(GameRun run)
         {
             run.Start();
@@ -207,8 +217,11 @@ namespace Game.Tests
                 Assert.True(tiles.Min(p => p.x) < -15 && tiles.Max(p => p.x) > 15 && tiles.Min(p => p.z) < -10 && tiles.Max(p => p.z) > 10);
                 Material waterMat = GameRun.Field<Material>(water, "mat"), foam = GameRun.Field<Material[]>(water, "coasts")[0];
                 float move = waterMat.GetFloat("_PositionMove");
+                Transform circle = GameRun.Field<Transform>(MapData.Instance.Get.GetMapCity(1), "circle");
+                float turn = circle.localEulerAngles.z;
                 run.Frames(5);
                 Assert.True(waterMat.GetFloat("_PositionMove") > move);
+                Assert.NotEqual(turn, circle.localEulerAngles.z);
                 Assert.InRange(foam.GetFloat("_foam_delta"), 1.01f, 5f);
 
                 // New player: only the first city is open to attack; tapping it opens its capture window.
@@ -251,6 +264,13 @@ namespace Game.Tests
                 Assert.Equal((island2.Min(), island2.Max()), (MapData.Instance.Get.FirstCityID, MapData.Instance.Get.LastCityID));
                 Assert.Equal(Color.red, Marker(island2.Min()));
                 Assert.False(UI("nextIslandButon").activeSelf);
+                AssertWiredToItself(island2.Min());
+
+                // J92: key H reloads the main scene, wired to itself again.
+                MapData map = MapData.Instance.Get;
+                Input.PressKey(KeyCode.H);
+                run.RunUntil(() => map == null && MapData.Instance.Get.FirstCityID != 0, "main reloaded by H");
+                AssertWiredToItself(island2.Min());
                 run.AssertNoErrors("104");
             }
         }
@@ -263,13 +283,8 @@ namespace Game.Tests
             {
                 run.ToMain();
                 run.Frames(1);
-                GameObject icon = new GameObject("GoldIcon");
-                icon.AddComponent<RectTransform>().SetParent(UI("ingameUI").transform, false);
-                icon.transform.position = new Vector3(300, 900, 0);
-                icon.AddComponent<Image>();
-                Scenes.Set(icon.AddComponent<LongPressTrigger>(), "message", "Gold buys buildings");
                 LongPressHint hint = GameRun.Field<LongPressHint>(MessageController.Instance, "longPressHint");
-                Vector3 at = new Vector3(310, 890, 0);
+                Vector3 at = Object.FindObjectOfType<LongPressTrigger>().transform.position + new Vector3(10, -10, 0);
                 Input.SetMouse(at, true);
                 run.Frames(10);
                 Input.SetMouse(at, false);
