@@ -20,8 +20,10 @@ public class Singleton<T> where T : MonoBehaviour
             {
                 lastChecked = last;
                 T found = System.Array.Find(Object.FindObjectsOfType<T>(true), t => t.gameObject.scene == last);
-                if (found != null || instance == null)
-                    instance = found != null ? found : Object.FindObjectOfType<T>(true);
+                if (found != null)
+                    instance = found;
+                else if (instance == null)
+                    instance = Object.FindObjectOfType<T>(true);
             }
             return instance;
         }

@@ -276,7 +276,11 @@ namespace Game.Tests
                     run.RunUntil(() => h.inAction && !h.AttackHighlight && h.CurrentTarget == enemy, h.name + " basic attack");
                     StatType hitType = h is Goddess || h is Witch ? StatType.MagicDamage : StatType.PhysicalDamge;
                     int popped = 0;
-                    float dealt = Dealt(run, () => (popped = Math.Max(popped, Popups(hitType))) >= 0 && !h.inAction);
+                    float dealt = Dealt(run, () =>
+                    {
+                        popped = Math.Max(popped, Popups(hitType));
+                        return !h.inAction;
+                    });
                     Near(h.HeroHits[0].Damage * (dealt > h.HeroHits[0].Damage * 1.5f ? 2 : 1), dealt, h.name);
                     Assert.True(popped > 0, h.name + " pops up " + hitType);
                     switch (h)
