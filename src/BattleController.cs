@@ -336,13 +336,15 @@ public class BattleController : MonoBehaviour
                 // value is a line further forward.
                 int spotOffset = 3 - curSpot % 3;
 
-                // A spot is added only when it strictly improves the best offset found so far, so
-                // BestSpot holds a falling sequence rather than every spot tied for the front
-                // line. The random pick can therefore land on a spot further back than Offset,
-                // while LineID still records Offset.
+                // A better offset starts the list again, so BestSpot holds every spot on the
+                // front-most free line and the random pick always lies on line Offset.
                 if (spotOffset < Offset)
                 {
                     Offset = spotOffset;
+                    BestSpot.Clear();
+                }
+                if (spotOffset == Offset)
+                {
                     BestSpot.Add(curSpot);
                 }
             }
@@ -351,9 +353,8 @@ public class BattleController : MonoBehaviour
             HeroAI hero_ = SpawnHero(null, Team, SpotIndex, hero, true, CurrentStage - 1);
 
             BattleInterface.Instance.UpdateHealthBar(hero_.TeamID);
-            UnitPanel.Instance.CreateCard(hero_);
-            AllHeroes.Add(hero_);
-            // adding the new hero to the queue
+            // adding the new hero to the queue: SpawnHero appended it, and it moves to its place
+            TeamHeroes.Remove(hero_);
             int MaxVal = 0;
             int ValInd = 0;
             // The new hero is inserted before the last hero holding the highest TurnValue and
@@ -375,11 +376,6 @@ public class BattleController : MonoBehaviour
             // LineIndex.
             hero_.LineIndex = SpotIndex % 3;
             hero_.LineID = Offset;
-            if (TeamLine[Offset - 1] == null)
-            {
-                TeamLine[Offset - 1] = new Line();
-            }
-            TeamLine[Offset - 1].AddHero(hero_);
         }
     }
     #endregion
@@ -715,11 +711,14 @@ public class BattleController : MonoBehaviour
     public HeroAI SpawnHeroAtRandomPos(Unit unitModel, int Team, GameObject hero, bool isReinforcement = false, int stage = 0, bool isClone = false)
     {
         HeroAI HeroAI_ = null;
-        // This retries with new random positions until SpawnHero finds a free spot. If the grid
-        // has no room for this hero's footprint, the loop never ends.
-        while (HeroAI_ == null)
+        HeroAI heroAI = hero.GetComponent<HeroAI>();
+        bool randomPos = isClone;
+        // This retries with new random positions until SpawnHero finds a free spot; a taken fixed
+        // position falls back to random ones. With no room for this hero's footprint it gives null.
+        while (HeroAI_ == null && GetTeam(Team).heroesGrid.HasEmpty(heroAI.WidthX, heroAI.WidthY))
         {
-            Vector2 pos = GetUnitPos(isClone? null : unitModel);
+            Vector2 pos = GetUnitPos(randomPos ? null : unitModel);
+            randomPos = true;
             // Uses the same 3*x - y numbering as the player spawn. Both axes are drawn from 1 to
             // 3, so the index falls between 0 and 8.
             int GridIndex = (3 * (int)pos.x) - (int)pos.y;
@@ -851,9 +850,11 @@ public class BattleController : MonoBehaviour
 
         HeroAI_.TeamID = Team;
         HeroAI_.ID = Index;
-        // This reads unitModel without a null check, even though the earlier branch allows
-        // unitModel to be null.
-        HeroAI_.HeroID = unitModel.unitID;
+        // A hero without a unit model (a reinforcement) keeps the prefab's HeroID.
+        if (unitModel != null)
+        {
+            HeroAI_.HeroID = unitModel.unitID;
+        }
         HeroAI_.Focus = UnityEngine.Random.Range(0, 100);
         HeroAI_.InitY = CreatedHeroInScene.transform.position.y;
 
@@ -1205,13 +1206,12 @@ public class HeroFocusComparer : IComparer<HeroAI>
 {
     public int Compare(HeroAI x, HeroAI y)
     {
-        // This comparer never returns 0, so two heroes with equal focus each compare as greater
-        // than the other. Sort behaviour for ties is therefore not consistent.
-        return x.Focus >= y.Focus ? -1 : 1;
+        // Equal focus compares as 0, so ties sort consistently.
+        return y.Focus.CompareTo(x.Focus);
     }
 
     public int Compare(int lineX, int lineY)
     {
-        return (lineX >= lineY ? -1 : 1);
+        return lineY.CompareTo(lineX);
     }
 }

@@ -88,13 +88,6 @@ public class BattleGrid
                 {
                     int cellIndex = 3 * frontL - maxLeftLine;
 
-                    // A footprint taller than one cell may only reach cells 0 to 2. Any covered
-                    // cell above index 2 rejects the pivot at once.
-                    if (cellIndex > 2 && WidthY > 1)
-                    {
-                        return false;
-                    }
-
                     if (cellIndex >= 0 && cellIndex <= 8)
                     {
                         if (!cells[cellIndex].isFree)

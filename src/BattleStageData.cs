@@ -22,20 +22,25 @@ public class BattleStageData
     }
     /// <summary>
     /// Places the unit in curWave or the nearest earlier wave that has room and no unit with the
-    /// same unitID. A negative curWave wraps to wave 2. The search can loop back around, so if no
-    /// wave fits it recurses without end.
+    /// same unitID. A negative curWave wraps to wave 2. tried counts the waves already passed; when
+    /// no wave fits, the unit is left out and curWave is returned.
     /// </summary>
-    public int AddToStage(Unit unit, int curWave)
+    public int AddToStage(Unit unit, int curWave, int tried = 0)
     {
         if (curWave < 0)
         {
             curWave = 2;
         }
 
+        if (tried == WAVES_COUNT)
+        {
+            return curWave;
+        }
+
         if (stagesUnit[curWave].Count == MAX_UNITS_IN_WAVE || IsInWave(unit, curWave))
         {
             curWave--;
-            return AddToStage(unit, curWave);
+            return AddToStage(unit, curWave, tried + 1);
         }
 
         stagesUnit[curWave].Add(unit);

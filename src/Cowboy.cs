@@ -45,9 +45,9 @@ public class Cowboy : HeroAI {
 
         float len = Vector3.Distance(CurrentTarget.transform.position, Pivot.position);
 
-        // The shot is tilted 20 degrees past the direct angle to the target, and negated so it
-        // turns clockwise in 2D.
-        ProjectileOverrider.rotation = Quaternion.Euler(new Vector3(0, 0, (Vector2.Angle(Vector2.up, f) + 20) * -1));
+        // The shot is tilted 20 degrees past the direct angle to the target: clockwise for a target
+        // to the right, counter-clockwise for one to the left.
+        ProjectileOverrider.rotation = Quaternion.Euler(new Vector3(0, 0, (Vector2.Angle(Vector2.up, f) + 20) * -Mathf.Sign(f.x)));
 
 
         var s = Vector3.one;

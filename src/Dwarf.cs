@@ -101,9 +101,8 @@ public class Dwarf : HeroAI
         }
         foreach (var s in targets)
         {
-            // This compares against CurrentTarget's id, so CurrentTarget must not be null once any
-            // target is found.
-            if (s != null && s.GetInstanceID() != CurrentTarget.GetInstanceID())
+            // With no current target every hero of the team takes the halved hit.
+            if (s != null && s != CurrentTarget)
             {
                 s.ProcessHit(this, h, DamageType);
             }

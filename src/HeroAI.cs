@@ -363,9 +363,9 @@ public class HeroAI : MonoBehaviour
 
 	public bool IsAddBuffChance(float chance)
 	{
-		// Arguments are (min, max, value) in the wrong order, so this returns the random value
-		// only when it lies between 0.01 and 1; chance here is a fraction, not a percentage.
-		return Mathf.Clamp(0.01f, 1f, UnityEngine.Random.value) <= chance;
+		// chance is a percentage: 15 passes for a roll up to 0.15. The roll counts at least 0.01,
+		// so 0 never passes.
+		return Mathf.Clamp(UnityEngine.Random.value, 0.01f, 1f) * 100f <= chance;
 	}
 
 	public void FreezeState(bool isFreazed)
@@ -483,7 +483,7 @@ public class HeroAI : MonoBehaviour
 		// follow-up clears the flag instead of rolling again.
 		if (!isDoubleHit)
 		{
-			if (CurrentHit.DoubleHitChance >= UnityEngine.Random.Range(0, 100))
+			if (CurrentHit.DoubleHitChance > UnityEngine.Random.Range(0, 100))
 			{
 				isDoubleHit = true;
 			}
@@ -659,7 +659,7 @@ public class HeroAI : MonoBehaviour
 		}
 		else if (Health > 0f)
 		{
-			if (!isStunned || !isSilenced)
+			if (!IsDisabled)
 			{
 				StrongAttack();
 			}
@@ -832,6 +832,7 @@ public class HeroAI : MonoBehaviour
 			{
 				num5 += hit.Damage * HeroDef.DamageBlockPrecent;
 			}
+			num -= num5;
 			num = HeroDef.ApplyArmor(damageType, num, curUnitBuff);
 			// Adds up to plus or minus 1% noise of base damage, e.g. 200 base varies by up to 2.
 			float num6 = hit.Damage * 0.01f;
@@ -867,7 +868,7 @@ public class HeroAI : MonoBehaviour
 		hitStat.isSilence = isSilenced;
 		// Counterattacks only answer single-target hits; the defender is queued to act next
 		// against the source.
-		if (hit.hitTarget == Hit.HitTarget.Single && HeroDef.CounterAttackChance >= UnityEngine.Random.Range(0, 100))
+		if (hit.hitTarget == Hit.HitTarget.Single && HeroDef.CounterAttackChance > UnityEngine.Random.Range(0, 100))
 		{
 			ForcedTarget = source;
 			BattleController.Instance.GetTeam(TeamID, false).InstantHeroTurn = this;

@@ -120,6 +120,7 @@ public class HeroCard : MonoBehaviour
         else
         {
             DisabledIcon.SetActive(false);
+            SilencedIcon.SetActive(false);
 
             Material StunMaterial = BattleRendering.Instance.grayscaleMaterial;
         }

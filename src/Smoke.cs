@@ -64,7 +64,7 @@ public class Smoke : HeroAI
         Debug.Log("SetSkullFlyLength");
         SkullFlyLength = Length;
         StartCoroutine(MoveBone(Skull));
-        BattleController.Instance.MoveTransformY(this, Skull, CurrentTarget.transform.position.y, 1f);
+        BattleController.Instance.StartCoroutine(BattleController.Instance.MoveTransformY(this, Skull, CurrentTarget.transform.position.y, 1f));
 
     }
 
@@ -127,9 +127,9 @@ public class Smoke : HeroAI
         VectorToTarget = VectorToTarget.normalized;
 
         float Distance =  Vector3.Distance(CurrentTarget.transform.position, Pivot.position);
-        // The angle measured from up has 20 degrees added and is then negated, so the projectile
-        // turns clockwise toward the target.
-        ProjectileOverrider.rotation = Quaternion.Euler(new Vector3(0, 0, (Vector2.Angle(Vector2.up, VectorToTarget)+20) * -1));
+        // The angle measured from up has 20 degrees added and takes the side of the target, so the
+        // projectile turns clockwise toward a target on the right and counter-clockwise to the left.
+        ProjectileOverrider.rotation = Quaternion.Euler(new Vector3(0, 0, (Vector2.Angle(Vector2.up, VectorToTarget)+20) * -Mathf.Sign(VectorToTarget.x)));
         Vector3 scale = Vector3.one;
         // 12 units counts as scale 1, so a distance of 6 gives a y scale of 0.5.
         scale.y = Distance / 12f;

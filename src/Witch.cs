@@ -76,12 +76,14 @@ public class Witch : HeroAI
 
 
         int team = TeamID == 1 ? 2 : 1;
-        // Picks again until the target is not heavy. This never ends if every candidate is heavy.
+        // Picks again until the target is not heavy. When every ally is heavy there is no target,
+        // and Clone does nothing.
+        bool anyLight = BattleController.Instance.GetTeam(TeamID, false).teamHeroes.Exists(h => !h.unitData.IsHeavy);
         do
         {
-            CurrentTarget = BattleController.Instance.GetRandomTarget(team, this, true);
+            CurrentTarget = anyLight ? BattleController.Instance.GetRandomTarget(team, this, true) : null;
         }
-        while (CurrentTarget.unitData.IsHeavy);
+        while (CurrentTarget != null && CurrentTarget.unitData.IsHeavy);
 
         for (int i = 1; i < splitParts.Count; i++)
         {

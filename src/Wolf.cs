@@ -74,8 +74,8 @@ public class Wolf : HeroAI
         {
             if (h != null)
             {
-                // CurrentTarget must not be null here, even though the check above allows it.
-                if (h.GetInstanceID() != CurrentTarget.GetInstanceID())
+                // With no current target every hero of the team takes the halved hit.
+                if (h != CurrentTarget)
                 {
                     h.ProcessHit(this, arealHit, DamageType, false);
                 }

@@ -50,7 +50,12 @@ namespace Game.Tests
         // the reply to a team save, as the team editor sends it.
         static GameRun Boot(int questPoints, params int[] unitIds)
         {
-            var run = new GameRun();
+            return Boot(null, questPoints, unitIds);
+        }
+
+        static GameRun Boot(Action<string> editServerData, int questPoints, params int[] unitIds)
+        {
+            var run = new GameRun(editServerData);
             run.ToMain();
             GameServer.Player me = run.Me;
             me.Units.Clear();
@@ -270,8 +275,8 @@ namespace Game.Tests
                 foreach (int id in unitIds)
                 {
                     HeroAI h = Mine.Single(x => x.HeroID == id && !x.isClone);
-                    // Basic: the class aims its own rig at the target; the hit takes its damage (doubled when the 0..99 double-hit
-                    // roll is 0, even at no chance; a counter-attack, rolled the same way, may strike an ally who healed).
+                    // Basic: the class aims its own rig at the target; the hit takes its damage (doubled when its double-hit chance
+                    // rolls; a counter-attack, rolled the same way, may strike an ally who healed).
                     // Its hit pops up as its damage type: magical for the INT classes, physical for the rest.
                     run.RunUntil(() => h.inAction && !h.AttackHighlight && h.CurrentTarget == enemy, h.name + " basic attack");
                     StatType hitType = h is Goddess || h is Witch ? StatType.MagicDamage : StatType.PhysicalDamge;
@@ -364,6 +369,133 @@ namespace Game.Tests
                     }
                 }
                 NoErrors(run);
+            }
+        }
+
+        // Issue 21: battle rules shown by the game's own methods on a running quest battle (the defender made unbeatable, armour,
+        // block and dodge off); the spawns come last.
+        [Fact]
+        public void BattleRules_HitsProjectilesGridAndSpawns()
+        {
+            using (var run = Boot(10, 3, 4, 7, 10))
+            {
+                StartBattle(run, OpenQuests(run)[0]);
+                HeroAI enemy = B.enemyTeamData.teamHeroes[0];
+                enemy.Health = enemy.RefHealth = 1e6f;
+                enemy.HeroDef = new Deff();
+                var cowboy = (Cowboy)Mine.Single(h => h is Cowboy);
+                var smoke = (Smoke)Mine.Single(h => h is Smoke);
+
+                // Every spot the grid (the team on cells 0-3) reports free for a tall or wide footprint takes it.
+                BattleGrid grid = B.myTeamData.heroesGrid;
+                foreach (var (w, h) in new[] { (1, 2), (2, 2), (2, 1) })
+                {
+                    Assert.NotEmpty(grid.GetFreeSpots(w, h));
+                    Assert.All(grid.GetFreeSpots(w, h), spot => Assert.True(grid.IsSpotIsFree(spot, w, h), w + "x" + h + " at " + spot));
+                }
+
+                // A 1% stun chance does not stun on seed 1's roll (0.11); 100% always does.
+                UnityEngine.Random.InitState(1);
+                enemy.ProcessHit(cowboy, new HeroAI.Hit { ID = 1, Damage = 1, StunChance = 1 }, HeroAI.HeroDamageType.Physical);
+                Assert.False(enemy.isStunned);
+                enemy.ProcessHit(cowboy, new HeroAI.Hit { ID = 1, Damage = 1, StunChance = 100 }, HeroAI.HeroDamageType.Physical);
+                Assert.True(enemy.isStunned);
+                enemy.isStunned = false;
+
+                // Damage block: 30 fixed and 20% of 100 leave 50.
+                enemy.HeroDef.DamageBlock = 30;
+                enemy.HeroDef.DamageBlockPrecent = 0.2f;
+                float hp = enemy.Health;
+                enemy.ProcessHit(cowboy, new HeroAI.Hit { ID = 1, Damage = 100 }, HeroAI.HeroDamageType.Physical);
+                Near(50, hp - enemy.Health, "blocked hit");
+                enemy.HeroDef = new Deff();
+
+                // An area wave with no current target still halves its hit onto the team.
+                foreach (HeroAI h in Mine.Where(x => x is Dwarf || x is Wolf))
+                {
+                    h.CurrentTarget = null;
+                    hp = enemy.Health;
+                    if (h is Dwarf d)
+                        d.DoArealWaveDamage(2);
+                    else
+                        ((Wolf)h).DoArealWaveDamage(2);
+                    Near(h.HeroHits[2].Damage / 2, hp - enemy.Health, h.name + " wave");
+                }
+
+                // A stunned hero does not cast its strong attack.
+                cowboy.CurrentAnger = cowboy.TargetAnger;
+                cowboy.isStunned = true;
+                cowboy.TryCastStrongAttack();
+                Assert.False(cowboy.AttackHighlight);
+                cowboy.CancelInvoke();
+                cowboy.isStunned = false;
+
+                // Linear projectiles turn toward a target on either side.
+                foreach (var (shooter, side) in new (HeroAI, int)[] { (cowboy, -1), (cowboy, 1), (smoke, -1) })
+                {
+                    shooter.CurrentTarget = enemy;
+                    enemy.Pivot.position = shooter.Pivot.position + new Vector3(10 * side, 2, 0);
+                    if (shooter is Cowboy)
+                        cowboy.InitializeLinearProjectile();
+                    else
+                        smoke.InitializeLinearProjectile();
+                    Transform overrider = shooter is Cowboy ? cowboy.ProjectileOverrider : smoke.ProjectileOverrider;
+                    Assert.Equal(side, Math.Sign((overrider.rotation * Vector3.up).x));
+                }
+
+                // The Smoke's skull flies to its target's height.
+                float y = enemy.transform.position.y;
+                smoke.Skull.localPosition = new Vector3(0, y + 10, 0);
+                smoke.SetSkullFlyLength(1);
+                run.Frames(30);
+                Assert.InRange(smoke.Skull.localPosition.y, y - 1, y + 1);
+
+                // A unit whose fixed cell is taken goes to a free one; with no cell free, none is spawned.
+                HeroAI first = Mine[0];
+                GameObject prefab = MainStorage.Instance.GetHeroStorageByID(first.HeroID).GamePrefab;
+                HeroAI extra = B.SpawnHeroAtRandomPos(first.unitData, 1, prefab);
+                Assert.NotEqual(first.GridIndex, extra.GridIndex);
+                grid.cells.ForEach(c => c.isFree = false);
+                Assert.Null(B.SpawnHeroAtRandomPos(first.unitData, 1, prefab));
+
+                // A reinforcement (its prefab holds its hero id) joins once, on the front-most free line it stands on.
+                MainStorage.Instance.GetHeroStorageByID(1).GamePrefab.GetComponent<HeroAI>().HeroID = 1;
+                int front = B.enemyTeamData.heroesGrid.GetFreeSpots(1, 1).Min(i => 3 - i % 3);
+                UnityEngine.Random.InitState(1);
+                B.SpawnReinforcement(2, 1);
+                HeroAI r = B.AllHeroes.Last();
+                Assert.Equal((1, 1), (B.AllHeroes.Count(h => h == r), B.enemyTeamData.teamHeroes.Count(h => h == r)));
+                Assert.Equal((front, front), (r.LineID, 3 - r.GridIndex % 3));
+                Assert.Equal(new[] { r.LineID }, Enumerable.Range(1, 3).Where(i => F<List<HeroAI>>(B.enemyTeamData.TeamLine[i - 1], "Heroes").Contains(r)));
+            }
+        }
+
+        // Issue 21: served data (a newer version) with a heavy Witch and four of one defender in each quest city. The fourth
+        // finds no wave free of its kind and stays out, so stage 1 holds two; the Witch's ultimate, with no light ally to
+        // clone, ends without a clone.
+        [Fact]
+        public void HeavyWitchAndFourfoldDefender_BattleRunsWithoutClone()
+        {
+            Action<string> edit = dir =>
+            {
+                string file = System.IO.Path.Combine(dir, "static.json");
+                var data = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(file));
+                data["static_version"] = "2";
+                data["units"].AsArray().Single(u => (int)u["id"] == 9)["group_id"] = 1;
+                foreach (var city in data["islands"][0]["city"].AsArray())
+                    city["npc"][0]["count"] = 4;
+                System.IO.File.WriteAllText(file, data.ToJsonString());
+            };
+            using (var run = Boot(edit, 10, 9))
+            {
+                StartBattle(run, OpenQuests(run)[0]);
+                Assert.Equal(2, B.enemyTeamData.Count);
+                B.enemyTeamData.teamHeroes.ForEach(e => e.HeroHits[0].Damage = 0);
+                HeroAI witch = Mine.Single();
+                witch.UltimateAttack();
+                run.RunUntil(() => !witch.AttackHighlight, "ultimate ends");
+                Assert.DoesNotContain(Mine, h => h.isClone);
+                Assert.DoesNotContain(run.Errors, e => e.Contains("Exception"));
             }
         }
 
