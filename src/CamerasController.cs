@@ -60,11 +60,10 @@ public class CamerasController : MonoBehaviour
 
         public void MoveCam(PanGestureRecognizer panGesture)
         {
-            // A 2D camera pans in x/y and is held at z = -2 in both modes; a 3D camera pans in x/z
-            // at fixed height. The speed is negative, so the view follows the finger against the
-            // swipe.
+            // A 2D camera pans in x/y and holds its z; a 3D camera pans in x/z at fixed height. The
+            // speed is negative, so the view follows the finger against the swipe.
             float valueY = is2DCam ? panGesture.VelocityY * camMoveSpeed : 0;
-            float valueZ = is2DCam ? -2 : panGesture.VelocityY * camMoveSpeed;
+            float valueZ = is2DCam ? 0 : panGesture.VelocityY * camMoveSpeed;
             camRigidbody.velocity = new Vector3(panGesture.VelocityX * camMoveSpeed, valueY, valueZ);
         }
 
@@ -201,10 +200,10 @@ public class CamerasController : MonoBehaviour
             new Vector3(activeCam.camRigidbody.transform.localPosition.x, Mathf.Clamp(calculatedPos, minZoom, maxZoom),
             activeCam.camRigidbody.transform.localPosition.z), Time.deltaTime * zoomSpeed);
 
-        // Pan speed is set from -0.035 to -0.02 by a value derived from height, so panning speed
-        // changes with zoom.
+        // Pan speed goes from -0.035 at the highest view to -0.02 at the lowest, by how far the
+        // target height lies below maxZoom as a 0-1 share of the zoom range.
         activeCam.CamMoveSpeed = Mathf.Lerp(-0.035f, -0.02f, Mathf.SmoothStep(
-            minZoom, maxZoom, totalv / (calculatedPos - minZoom) / totalv));
+            0f, 1f, (maxZoom - calculatedPos) / totalv));
     }
 
     void TapGesture_Updated(GestureRecognizer gesture, System.Collections.Generic.ICollection<GestureTouch> touches)

@@ -33,7 +33,7 @@ public class ClanCreateWindow : MonoBehaviour
 
     /// <summary>
     /// -1 marks "no flag chosen yet", so a flag picked while the window was closed survives
-    /// reopening.
+    /// reopening; a flag from the create form is dropped when the window turns to editing.
     /// </summary>
     private int curClanIco = -1;
     private int curClanFlagColor = -1;
@@ -50,7 +50,10 @@ public class ClanCreateWindow : MonoBehaviour
     {
         // Decided on every enable because the player can join or leave a clan while the window is
         // hidden.
+        bool wasEdit = isEdit;
         isEdit = ClanController.Instance.Get.userClan != null;
+        if (isEdit && !wasEdit)
+            curClanIco = -1;
         if (isEdit)
             InitEdit();
         else if (curClanIco == -1)
@@ -64,6 +67,7 @@ public class ClanCreateWindow : MonoBehaviour
         clanNameInput.text = ClanController.Instance.Get.userClan.clanName;
         clanDescrInput.text = ClanController.Instance.Get.userClan.desc;
         curJoinType = ClanController.Instance.Get.userClan.joinType;
+        minUserGlory = ClanController.Instance.Get.userClan.limitInfo.minGloryLimit;
 
         // Only seeded from the clan when no flag has been picked, so an edit in progress is not
         // overwritten.

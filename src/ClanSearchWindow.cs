@@ -59,12 +59,13 @@ public class ClanSearchWindow : MonoBehaviour
         private TMP_InputField minGlory;
 
         private int[] filters;
+        private static readonly int[] defaults = new int[7] { 0, 10, 0, 100, 0, 10, 0};
 
         public void InitData()
         {
             // Order is level min/max, glory min/max, members min/max, minimum glory, e.g. members
             // 0 to 10.
-            filters = new int[7] { 0, 10, 0, 100, 0, 10, 0};
+            filters = (int[])defaults.Clone();
 
             levelMin.text = filters[0].ToString();
             levelMax.text = filters[1].ToString();
@@ -76,20 +77,25 @@ public class ClanSearchWindow : MonoBehaviour
         }
 
         /// <summary>
-        /// int.Parse throws on empty or non-numeric text, so this runs only on valid integer input;
-        /// the same array is reused and returned.
+        /// An empty or non-numeric field gives its default; the same array is reused and returned.
         /// </summary>
         public int[] ConvertFields()
         {
-            filters[0] = int.Parse(levelMin.text);
-            filters[1] = int.Parse(levelMax.text);
-            filters[2] = int.Parse(gloryMin.text);
-            filters[3] = int.Parse(gloryMax.text);
-            filters[4] = int.Parse(membersMin.text);
-            filters[5] = int.Parse(membersMax.text);
-            filters[6] = int.Parse(minGlory.text);
+            filters[0] = Parse(levelMin, 0);
+            filters[1] = Parse(levelMax, 1);
+            filters[2] = Parse(gloryMin, 2);
+            filters[3] = Parse(gloryMax, 3);
+            filters[4] = Parse(membersMin, 4);
+            filters[5] = Parse(membersMax, 5);
+            filters[6] = Parse(minGlory, 6);
 
             return filters;
+        }
+
+        private int Parse(TMP_InputField field, int index)
+        {
+            int value;
+            return int.TryParse(field.text, out value) ? value : defaults[index];
         }
 
     }

@@ -18,6 +18,7 @@ public class HeroContextMenu : MonoBehaviour {
     /// </summary>
     private bool isOpened = false;
     private Unit curUnit;
+    private Sequence seq;
 
     public void SetPanel(RectTransform target,Unit newUnit) {
         if(newUnit == null) {
@@ -44,7 +45,7 @@ public class HeroContextMenu : MonoBehaviour {
 
         isOpened = !isOpened;
 
-        var seq = DOTween.Sequence();
+        seq = DOTween.Sequence();
 
         seq
             .Append(transform.DOScaleX(endvalue, tweenSpeed))
@@ -56,7 +57,8 @@ public class HeroContextMenu : MonoBehaviour {
     }
 
     public void HideMenu() {
-        // Only X and Y collapse; Z stays at 1.
+        // A running scale tween is stopped first. Only X and Y collapse; Z stays at 1.
+        seq.Kill();
         transform.localScale = new Vector3(0,0,1);
         isOpened = false;
     }

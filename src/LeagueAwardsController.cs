@@ -21,8 +21,13 @@ public class LeagueAwardsController : MonoBehaviour
 
     private void Start()
     {
-        // Subscribed on Start and never removed.
+        // Subscribed on Start and removed on destroy.
         LeagueController.OnTimerUpdate += OnTimerUpdate;
+    }
+
+    private void OnDestroy()
+    {
+        LeagueController.OnTimerUpdate -= OnTimerUpdate;
     }
 
     private void OnTimerUpdate()

@@ -31,6 +31,11 @@ public class LeagueRewardController : MonoBehaviour
         ServerController.OnEndedLeagueUpdate += UpdateLeague;
     }
 
+    private void OnDestroy()
+    {
+        ServerController.OnEndedLeagueUpdate -= UpdateLeague;
+    }
+
     /// <summary>
     /// The left side is hidden until OnEndedLeagueUpdate brings the new league; rewards come from
     /// the old tournament data.

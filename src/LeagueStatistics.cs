@@ -78,8 +78,9 @@ public class LeagueStatistics : MonoBehaviour
 
     private void UpdateTimer()
     {
-        var lt = LeagueController.Instance.Get.LeagueTimerPercents / 100f;
-        // Skips work when the value is unchanged, so at 100% the update request goes out once.
+        var lt = Mathf.Clamp01(LeagueController.Instance.Get.LeagueTimerPercents / 100f);
+        // Skips work when the value is unchanged; clamped as the slider is, so from 100% on the
+        // update request goes out once.
         if (this.timer.value == lt) return;
         this.timer.value = lt;
         this.timerPercents.text = MutableString.Start.Add(LeagueController.Instance.Get.LeagueTimerPercents).Add("%").ToString();

@@ -22,9 +22,9 @@ public class LongPressHint : MonoBehaviour {
     private void AlignCorners(RectTransform elem,
         MessageController.WindowCornerAlign elemCorner, 
         MessageController.WindowCornerAlign windowCorner) {
-        // The corner offset is shifted by 0.5 into pivot space. TOP_LEFT (-1, 1) becomes pivot
-        // (-0.5, 1.5), and an unknown value gives the center (0.5, 0.5).
-        Vector2 windowVector = GetOffsetVector(windowCorner) + halfVector;
+        // The corner offset is halved and shifted by 0.5 into pivot space. TOP_LEFT (-1, 1) becomes
+        // pivot (0, 1), and an unknown value gives the center (0.5, 0.5).
+        Vector2 windowVector = GetOffsetVector(windowCorner) * 0.5f + halfVector;
 
         thisTransform.pivot = windowVector;
 

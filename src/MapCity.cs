@@ -10,14 +10,17 @@ public class MapCity : MonoBehaviour, IObjectClick {
     private Transform circle;
 
     private SpriteRenderer renderer;
+    private Tween turn;
 
     private void OnEnable() {
         var loopParams = new TweenParams()
             .SetLoops(-1)
             .SetEase(Ease.Linear);
         
-        // The loop count -1 makes the tween repeat forever. The tween is started on every enable.
-        circle.DOLocalRotate(new Vector3(30, 0f, 360), speed, 
+        // The loop count -1 makes the tween repeat forever. The tween is started on every enable,
+        // after the one of the last enable is killed.
+        turn.Kill();
+        turn = circle.DOLocalRotate(new Vector3(30, 0f, 360), speed, 
             RotateMode.FastBeyond360)
             .SetAs(loopParams);
 

@@ -209,8 +209,12 @@ namespace Game.Tests
             Assert.Equal((true, "01"), (Shown(CLAN_SEARCH), Shows(F<GameObject[]>(search, "clanProfileButtons"))));
             ServerController.Instance.Get.ClanList();
             run.RunUntil(() => search.GetComponentsInChildren<ClanSearchCard>().Length == 2, "two clans listed");
+            // A cleared or non-numeric field is sent as its default.
+            F<TMP_InputField>(F<object>(search, "filters"), "levelMax").text = "";
+            F<TMP_InputField>(F<object>(search, "filters"), "gloryMin").text = "any";
             search.SendClanSearch();
             run.RunUntil(() => search.GetComponentsInChildren<ClanSearchCard>().Length == 2, "two clans found");
+            run.RunUntil(() => run.Log.Any(l => l.StartsWith("clan_search\n") && l.Contains("min_level:0;max_level:10;min_glory:0;max_glory:100;")), "defaults sent");
             ClanSearchCard[] cards = search.GetComponentsInChildren<ClanSearchCard>();
             string[] fields = { "index", "level", "clanName", "clanJoinType", "minGlory", "members", "glory" };
             Assert.Equal(("1|1|Northern Wolves|Open|0|6/10|15", "2|1|Iron Crows|Open|0|6/10|51"), (Text(cards[0], fields), Text(cards[1], fields)));
@@ -250,6 +254,30 @@ namespace Game.Tests
             profile = Win<ClanProfileWindow>(CLAN_PROFILE);
             Await(CLAN_PROFILE, profile, "clanUsersCount", "7/10");
             Assert.Equal(("1110", "1000"), (Menu(profile, "Player8"), Menu(profile, "Player7")));
+            run.AssertNoErrors("104");
+        }
+
+        // J54: the form opened to create, then to edit the clan joined since, keeps that clan's flag and entry glory.
+        [Fact]
+        public void EditAfterCreateForm_KeepsClanFlagAndMinGlory()
+        {
+            run.ToMain();
+            UI.ActiveWindow(CLAN_CREATE);
+            UI.CloseWindow();
+            GameServer.Clan clan = run.Server.Clans.Values.First();
+            lock (run.Server)
+                (clan.Emblem, clan.Color, clan.MinTrophies, run.Me.Trophies) = (4, 2, 3, 5);
+            ServerController.Instance.Get.ClanJoin(clan.Id);
+            ClanProfileWindow profile = Win<ClanProfileWindow>(CLAN_PROFILE);
+            Await(CLAN_PROFILE, profile, "clanName", clan.Name);
+            lock (run.Server)
+                clan.Members.Single(m => m.UserId == run.Me.Id).Role = GameServer.Server.RoleHead;
+            UI.ActiveWindow(CLAN_CREATE);
+            ClanCreateWindow edit = Win<ClanCreateWindow>(CLAN_CREATE);
+            F<TMP_InputField>(edit, "clanDescrInput").text = "Edited";
+            edit.CreateClan();
+            Await(CLAN_PROFILE, profile, "clanDescr", "Edited");
+            Assert.Equal((4, 2, 3), (clan.Emblem, clan.Color, clan.MinTrophies));
             run.AssertNoErrors("104");
         }
 

@@ -116,6 +116,22 @@ namespace Game.Tests
             return Window<LeagueStatistics>(WindowNames.TOURNAMENT_STATISTICS);
         }
 
+        // J46: past the phase end on the player's clock, while the server still holds the phase, the table asks for it once.
+        [Fact]
+        public void Tournament_TimerPastPhaseEndAsksOnce()
+        {
+            using (var run = new GameRun())
+            {
+                run.Server.TimeShift = -7200;
+                LeagueStatistics stats = Join(run);
+                run.Frames(40);
+                int updates = run.Log.Count(l => l.StartsWith("tournament_update\n"));
+                run.Frames(100);
+                Assert.Equal((1f, updates), (GameRun.Field<Slider>(stats, "timer").value, run.Log.Count(l => l.StartsWith("tournament_update\n"))));
+                run.AssertNoErrors("104");
+            }
+        }
+
         // J47 + J50: the fight search shows both players and the league, the battle is fought, the server records it
         // and the result shows gold and glory; OK goes back to the table with the fight counted.
         [Fact]
@@ -198,6 +214,14 @@ namespace Game.Tests
                 Assert.Equal(new[] { "5", "3", "1", "0" }, awards.ranks.Select(r => Label(r, "gems")));
                 Assert.Equal(new[] { "500", "300", "200", "50" }, awards.ranks.Select(r => Label(r, "gold")));
 
+                // Both windows wake (the reward one is refused while the tournament runs); key H reloads the main scene, the timer ticks on.
+                UIController.Instance.Get.ActiveWindow(WindowNames.TOURNAMENT_REWARD);
+                UIController.Instance.Get.CloseWindow();
+                Input.PressKey(KeyCode.H);
+                run.RunUntil(() => awards == null && MapData.Instance.Get.FirstCityID != 0, "main reloaded by H");
+                run.Frames(25);
+                awards = Window<LeagueAwardsController>(WindowNames.TOURNAMENT_INFO);
+
                 // The tournament ends with the player first and with 150 glory, which is the second division.
                 GameServer.Player me = run.Me;
                 me.Tournament.Members.First(m => m.UserId == me.Id).AttacksWon = 3;
@@ -224,12 +248,14 @@ namespace Game.Tests
                 Assert.Equal(new[] { me.Gold, 2 }, new[] { PlayerData.Instance.gold, PlayerData.Instance.leagueDivision });
                 Assert.Equal(new[] { "Bronze", "II" }, new[] { Label(reward, "leagueName"), Label(reward, "division") });
 
+                Assert.DoesNotContain(LeagueController.OnTimerUpdate.GetInvocationList().Concat(ServerController.OnEndedLeagueUpdate.GetInvocationList()),
+                    h => h.Target is Object o && o == null);
                 reward.CloseWindow();
                 TapTournamentBuilding();
                 Assert.True(WindowObj(WindowNames.TOURNAMENT_ALL_LEAGUES).activeSelf);
                 AllLeaguesScript all = Window<AllLeaguesScript>(WindowNames.TOURNAMENT_ALL_LEAGUES);
                 Assert.Equal(new[] { "II", "1000", "150" }, new[] { Label(all, "division"), Label(all, "curDivMaxReward"), Label(all, "curPoints") });
-                run.AssertNoErrors("104");
+                run.AssertNoErrors("104", "206");
             }
         }
     }

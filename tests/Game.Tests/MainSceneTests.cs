@@ -71,6 +71,13 @@ namespace Game.Tests
             Assert.Same(MapData.Instance.Get.GetMapCity(firstCity).transform, GameRun.Field<Transform>(Object.FindObjectOfType<ArrowController>(), "targetCity"));
         }
 
+        // The running tweens on this transform, as the DOTween stand-in's runner holds them.
+        static int Tweens(Transform target)
+        {
+            MonoBehaviour runner = Object.FindObjectsOfType<MonoBehaviour>().First(b => b.GetType().Name == "DOTweenRunner");
+            return GameRun.Field<System.Collections.IList>(runner, "tweens").Cast<object>().Count(t => GameRun.Field<Object>(t, "target") == target);
+        }
+
         static void Relogin(GameRun run)
         {
             run.Start();
@@ -191,6 +198,16 @@ namespace Game.Tests
                 arrowController.MoveToCurrnet();
                 run.Frames(61);
                 Assert.Equal(new Vector3(city.position.x, 10f, city.position.z - 7), globalCam.position);
+
+                // Pinched back up to the highest view, a pan moves the camera at the fastest pan speed.
+                for (int i = 0; i < 30; i++)
+                {
+                    FingersScript.Instance.Scale(960, 540, 0.5f);
+                    run.Frames(1);
+                }
+                Assert.Equal(40f, globalCam.position.y, 3);
+                FingersScript.Instance.Pan(960, 540, 1000, 0);
+                Assert.Equal(-35f, cams.globalCam.camRigidbody.velocity.x, 3);
                 run.AssertNoErrors("104");
             }
         }
@@ -223,6 +240,11 @@ namespace Game.Tests
                 Assert.True(waterMat.GetFloat("_PositionMove") > move);
                 Assert.NotEqual(turn, circle.localEulerAngles.z);
                 Assert.InRange(foam.GetFloat("_foam_delta"), 1.01f, 5f);
+                // The city turned off and on again (the map reopened) still turns its circle by one tween.
+                circle.parent.gameObject.SetActive(false);
+                circle.parent.gameObject.SetActive(true);
+                run.Frames(1);
+                Assert.Equal(1, Tweens(circle));
 
                 // New player: only the first city is open to attack; tapping it opens its capture window.
                 Assert.Equal(Color.red, Marker(1));
@@ -295,6 +317,9 @@ namespace Game.Tests
                 run.Frames(6);
                 Assert.True(hint.gameObject.activeSelf);
                 Assert.Equal("Gold buys buildings", GameRun.Field<TextMeshProUGUI>(hint, "messageLabel").text);
+                // Aligned by its top-left corner (the trigger's default), the pivot is that corner.
+                Vector2 pivot = hint.GetComponent<RectTransform>().pivot;
+                Assert.Equal((0f, 1f), (pivot.x, pivot.y));
                 Input.SetMouse(at, false);
                 run.Frames(1);
                 Assert.False(hint.gameObject.activeSelf);
