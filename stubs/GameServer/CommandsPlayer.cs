@@ -647,7 +647,7 @@ namespace GameServer
             p.Counters[type] = n + 1;
         }
 
-        /// <summary>Progress of a task by its task_type_id, capped at its condition_param.</summary>
+        /// <summary>Progress of a task by its task_type_id; it may pass its condition_param.</summary>
         public int Progress(Player p, UserTask t)
         {
             var row = Row("tasks", t.TaskId);
@@ -658,7 +658,7 @@ namespace GameServer
                 case TaskLevel: v = p.Level; break;
                 case TaskCities: v = p.Cities.Count(c => c.Captured && c.CityId != 0); break;
             }
-            return t.Rewarded ? param : Math.Min(v, param);
+            return t.Rewarded ? param : v;
         }
 
         public void RefreshTasks(Player p)
