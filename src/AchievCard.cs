@@ -28,10 +28,9 @@ public class AchievCard : MonoBehaviour    //Класс отдельной ка�
 
     void SetCardState(Task balanceAchiev)   //Меняем спрайте карточки и свойства активности кнопки
     {
-        // Open only when progress equals the target exactly; progress above the target also leaves
-        // the card locked.
+        // Open once progress reaches the target, also when it has gone past it.
         bool openedAchiev = ((balanceAchiev.condition_param - curAchievment.progress 
-            == 0));             
+            <= 0));             
 
         // Sprite index 0 is the open card and 1 the locked one, so cardsBGSprites needs at least
         // two entries.

@@ -30,6 +30,11 @@ public class AchievementsWindow : MonoBehaviour    //Класс игрового
         DataParser.OnQuestsUpdate += UpdateWindow;
     }
 
+    private void OnDestroy()
+    {
+        DataParser.OnQuestsUpdate -= UpdateWindow;
+    }
+
     private void OnEnable()     //Обновление пула карточек
     {
         UpdateWindow();

@@ -6,6 +6,10 @@ public class CraftItemSlot : ItemSlotBase {
         ItemCraftWindow.OnSlotDeact += DeactSlot;
     }
 
+    private void OnDestroy() {
+        ItemCraftWindow.OnSlotDeact -= DeactSlot;
+    }
+
     public override void SetItem(ServerResponces.Item item, int placedCount = 0) {
         base.SetItem(item, placedCount);
         

@@ -40,6 +40,11 @@ public class CraftRightContainer : MonoBehaviour {
         ItemCraftWindow.OnSlotDeact += DeactSlot;
     }
 
+    private void OnDestroy() {
+        OnPlaceSlotPressed -= PlaceSlotPressed;
+        ItemCraftWindow.OnSlotDeact -= DeactSlot;
+    }
+
     /// <summary>
     /// Slots are emptied through SetToSlot, so each change is also reported through
     /// OnItemSlotChangeState before the preview and selection are reset.

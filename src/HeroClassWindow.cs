@@ -68,8 +68,8 @@ public class HeroClassWindow : MonoBehaviour {
     }
 
     private void SetClassDataInfo() {
-        // When this is null, the next-class cards and the cost text keep whatever they showed
-        // before.
+        // When this is null, the next-class cards are hidden and the cost text keeps whatever it
+        // showed before.
         var nextClasses = StaticData.Instance.Get.GetUnit(curUnit.unitID).CurUnitClasses(curUnit.level);
         var curClasses = StaticData.Instance.Get.GetUnit(curUnit.unitID).GetClass(curUnit.heroClass);
 
@@ -85,6 +85,8 @@ public class HeroClassWindow : MonoBehaviour {
 
         }
 
+        nextClassCards[0].gameObject.SetActiveSafe(nextClasses != null);
+        nextClassCards[1].gameObject.SetActiveSafe(nextClasses != null);
         if (nextClasses != null) {
             nextClassCards[0].UpdateCard(nextClasses[0]);
             nextClassCards[1].UpdateCard(nextClasses[1]);

@@ -149,8 +149,8 @@ public class HeroProfile : MonoBehaviour {
         /// </summary>
         public void UpdateSkill(Unit unit, bool isUlt) {
             skillIco.sprite = MainStorage.Instance.GetHeroStorageByID(unit.unitID).GetSkillIco(false, isUlt);
-            skillName.text =  LocalizationController.Instance.GetText(MainSceneStorage.UnitSkillLabel(unit.unitID, true, isUlt, unit.UnitSkill.skill_damage_heal_dealed));
-            skillDesc.text = LocalizationController.Instance.GetText(MainSceneStorage.UnitSkillLabel(unit.unitID, false, isUlt, unit.UnitSkill.superhit_damage_heal_dealed));
+            skillName.text =  MainSceneStorage.UnitSkillLabel(unit.unitID, true, isUlt, unit.UnitSkill.skill_damage_heal_dealed);
+            skillDesc.text = MainSceneStorage.UnitSkillLabel(unit.unitID, false, isUlt, unit.UnitSkill.superhit_damage_heal_dealed);
 
         }
     }

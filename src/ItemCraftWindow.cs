@@ -29,13 +29,13 @@ public class ItemCraftWindow : MonoBehaviour {
 	void Awake() {
 		ItemCraftWindow.OnItemSelect += ItemPressed;
 		ItemCraftWindow.OnItemSlotChangeState += SetItemInSlot;
-		// Only this handler is removed in OnDestroy; the two static handlers added above stay
-		// attached.
 		ServerController.OnItemCrafted += UpdateWindow;
 		THIS = this;
 	}
 
 	void OnDestroy() {
+		ItemCraftWindow.OnItemSelect -= ItemPressed;
+		ItemCraftWindow.OnItemSlotChangeState -= SetItemInSlot;
 		ServerController.OnItemCrafted -= UpdateWindow;
 	}
 

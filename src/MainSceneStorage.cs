@@ -76,9 +76,9 @@ public class MainSceneStorage : MonoBehaviour
 
     public static string UnitSkillLabel(int unitID, bool isName, bool isUlt, float skillVal)
     {
-        // Builds keys such as N_Skill_Hero_3 or D_Ult_Hero_3; any <x> in the built text becomes
-        // the value as a percent.
-        return MutableString.Start.Add(isName ? "N" : "D").Add(isUlt ? "_Ult" : "_Skill").Add("_Hero_").Add(unitID).ToString().
+        // Localizes keys such as N_Skill_Hero_3 or D_Ult_Hero_3; any <x> in the localized text
+        // becomes the value as a percent.
+        return LocalizationController.Instance.GetText(MutableString.Start.Add(isName ? "N" : "D").Add(isUlt ? "_Ult" : "_Skill").Add("_Hero_").Add(unitID).ToString()).
             Replace("<x>", TextController.ToPercents(skillVal));
     }
 

@@ -61,14 +61,14 @@ public class QuestData
 
         /// <summary>
         /// Steps through the quests and wraps around at both ends, e.g. stepping back from index 0
-        /// of 5 quests gives 4.
+        /// of 5 quests gives 4. A group without quests gives null.
         /// </summary>
         public UserQuest GetNextQuest(bool isForward)
         {
             activeQuestIndex += isForward ? 1 : -1;
             if(activeQuestIndex >= quests.Count) activeQuestIndex = 0;
             if(activeQuestIndex <  0) activeQuestIndex = quests.Count-1;
-            return quests[activeQuestIndex];
+            return quests.Count > 0 ? quests[activeQuestIndex] : null;
         }
 
         public int QuestCount{get{return quests.Count;}}

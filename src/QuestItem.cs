@@ -102,6 +102,8 @@ public class QuestItem : MonoBehaviour, ISwipeActionListener {
     }
 
     private void UpdateQuestInfo() {
+        if(curQuest == null)
+            return;
         StaticClasses.Quest targetQuest = userQG.StaticQG.GetQuestByID(curQuest.quest_id);
         questInfo.questName.text = LocalizationController.Instance.GetText("Quest" + curQuest.quest_id + ".Name");
         questInfo.questDescr.text = LocalizationController.Instance.GetText("Quest" + curQuest.quest_id + ".Description");

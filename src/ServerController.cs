@@ -180,7 +180,9 @@ public class ServerController : MonoBehaviour {
         if (!CheckError (result)) {
             var js = SimpleJSON.JSON.Parse (result);
             authKey = (string) js["auth_key"];
-            SetUserName ("Player" + PlayerData.Instance.ID);
+            if (js["gamestate"]["user_model"]["name"].Value == string.Empty) {
+                SetUserName ("Player" + PlayerData.Instance.ID);
+            }
             js = js["gamestate"];
             dataParser.ParsePlayerData (js["user_model"]);
             dataParser.ParseUserUnits (js["units"]);
@@ -214,8 +216,8 @@ public class ServerController : MonoBehaviour {
             LogController.Log ("Login Done " + Time.realtimeSinceStartup, LogController.LogType.Warning);
             loadController.LoadMainScene ();
         }
-        else {
-            BeginLoginSimpleID ();
+        else if ((string) SimpleJSON.JSON.Parse (result)["id"] == "201") {
+            RegisterSimple ();
         }
     }
 
@@ -514,6 +516,7 @@ public class ServerController : MonoBehaviour {
         if (!CheckError (m)) {
             var js = SimpleJSON.JSONNode.Parse (m);
             var userModel = js["user_model"];
+            dataParser.ParsePlayerData (userModel);
             PlayerData.Instance.CacheResources ();
             var opponentModel = js["opponent_model"];
             dataParser.ParseOtherUser (opponentModel);

@@ -18,11 +18,11 @@ public class UserUnitTallCard : MonoBehaviour {
     }
 
     /// <summary>
-    /// This overload leaves curUnit unchanged, so OpenHero keeps acting on whatever Unit was set
-    /// before.
+    /// A rush unit has no profile to open, so this overload clears curUnit.
     /// </summary>
     public void SetCard(RushUserUnit userUnit)
     {
+        curUnit = null;
         gameObject.SetActive(true);
         ico.sprite = MainStorage.Instance.GetHeroStorageByID(userUnit.unit_id).GetIco(MainStorage.HeroIcoType.MINI_TALL);
         unitLevel.text = userUnit.unit_level.ToString();
@@ -49,7 +49,7 @@ public class UserUnitTallCard : MonoBehaviour {
     public void OpenHero()
     {
         // The profile opens only when the card's unit belongs to the current player.
-        if (curUnit.userOvnerID == PlayerData.Instance.ID)
+        if (curUnit != null && curUnit.userOvnerID == PlayerData.Instance.ID)
         {
             UIController.Instance.Get.OpenUnitProfile(curUnit);
         }

@@ -656,9 +656,8 @@ public class StaticData : MonoBehaviour {
 
 	public ClanWarZoneBonus GetClanWarZoneBonus(int regionID, int level)
 	{
-		// regionID is 1-based, but the bound check compares it with Length, so the last zone
-		// returns null.
-		return regionID < staticParsed.clan_war_zone.Length ? staticParsed.clan_war_zone[regionID - 1].bonus[level - 1] : null;
+		// regionID is 1-based; an id past the last zone returns null.
+		return regionID <= staticParsed.clan_war_zone.Length ? staticParsed.clan_war_zone[regionID - 1].bonus[level - 1] : null;
 	}
 
 	#endregion

@@ -213,6 +213,30 @@ namespace Game.Tests
             }
         }
 
+        // J66 + J64: a clan that holds two of the three zones wars for the last one; a new login shows that zone's bonus.
+        [Fact]
+        public void ClanWar_ForTheLastZoneShowsItsBonus()
+        {
+            using (var run = new GameRun())
+            {
+                run.ToMain();
+                ServerController.Instance.Get.ClanManage("Ours", "Our clan", 1, 0, 0, 0, false);
+                run.RunUntil(() => ClanController.IsUserHaveClan, "clan created");
+                run.Server.Clans[run.Me.ClanId].Zones = 2;
+                Open(WindowNames.CLAN_WAR_MAP);
+                Find<ClanWarMap>().ClanWarStart();
+                run.RunUntil(() => run.Server.ClanWars.Count == 1, "war started");
+                run.Server.TimeShift = 601;
+                run.Start();
+                run.ToMain();
+                Open(WindowNames.CLAN_WAR_MAP);
+                ClanWarMap map = Find<ClanWarMap>();
+                run.RunUntil(() => Text(map, "curStageName") == "War for the region", "phase 2");
+                Assert.Equal(new[] { "300", "3" }, Texts(map, "warForGold", "warForCrystals"));
+                run.AssertNoErrors("104");
+            }
+        }
+
         // J66 + J68 + J65 + J64: the leader starts a war; its phases, the war table, a fight and its record; the clan ahead takes a zone.
         [Fact]
         public void ClanWar_JoinTableFightAndEnd()

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -49,10 +51,15 @@ namespace Game.Tests
 
         // J19 + J20 + J21 + J22 + J29: a slot per hero, a tap opens its profile, paging wraps; level-up is paid and refreshes
         // list and profile; the class due at level 2 is chosen and paid in gems; the player's raised level shows on close.
+        // The served skill descriptions end in the value marker, which the profile shows as the skill's value.
         [Fact]
         public void HeroList_ProfileLevelUpClassUpAndPlayerLevelUp()
         {
-            using (var run = new GameRun())
+            using (var run = new GameRun(dir =>
+            {
+                string path = Path.Combine(dir, "locale", "EN.json");
+                File.WriteAllText(path, Regex.Replace(File.ReadAllText(path), "(\"D_Skill_Hero_\\d+\":\"[^\"]*)\"", "$1 <x>\""));
+            }))
             {
                 run.ToMain();
                 run.Frames(1);
@@ -70,6 +77,10 @@ namespace Game.Tests
                 Assert.Equal((hero.UnitName, "1"), (profile.heroName.text, Text(profile, "level")));
                 Assert.Equal(hero.Strengts + " (<color=green>+" + lv.bonus[0].stat_bonus + "</color>)", profile.stats[0].text);
                 Assert.Equal("Heavy - Physical", Text(profile, "heroType"));
+                string skill = LocalizationController.Instance.GetText("D_Skill_Hero_" + hero.unitID);
+                Assert.EndsWith(" <x>", skill);
+                Assert.Equal(skill.Replace("<x>", TextController.ToPercents(hero.UnitSkill.superhit_damage_heal_dealed)),
+                    F<TextMeshProUGUI>(F<object>(profile, "heavySkill"), "skillDesc").text);
                 Assert.Equal(lv.condition_gold.ToString(), Text(profile, "levelUpCost"));
                 Assert.True(profile.levelUpButton.activeSelf && !profile.rarityButton.activeSelf);
                 profile.ChangeHero(true);
@@ -90,6 +101,11 @@ namespace Game.Tests
                 var classes = Find<HeroClassWindow>();
                 var next = StaticData.Instance.Get.GetUnit(hero.unitID).unit_class;
                 Assert.Equal(next[0].condition_gems.ToString(), Text(classes, "upgradeCostText"));
+                HeroNewClass[] cards = F<HeroNewClass[]>(classes, "nextClassCards");
+                classes.OpenWithHero(Units[1]); // no class is due at level 1: no class to choose
+                Assert.All(cards, c => Assert.False(c.gameObject.activeSelf));
+                classes.OpenWithHero(Units[0]);
+                Assert.All(cards, c => Assert.True(c.gameObject.activeSelf));
                 classes.UpgradeClass();
                 run.Frames(5);
                 Assert.DoesNotContain(run.Log, l => l.StartsWith("unit_upgrade_class"));

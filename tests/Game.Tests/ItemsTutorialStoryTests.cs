@@ -110,6 +110,42 @@ namespace Game.Tests
             }
         }
 
+        // J81 after key H reloaded main: the old scene's craft and achievement windows have let go of the static events, so
+        // three items placed in the new craft window stay placed for a random craft, and a quest update reaches only live windows.
+        [Fact]
+        public void ReloadedMain_CraftAndAchievementsAnswerOnlyTheNewScene()
+        {
+            using (var run = new GameRun())
+            {
+                run.ToMain();
+                for (int i = 0; i < 3; i++)
+                    run.Server.AddItem(run.Me, 1);
+                run.Start();
+                run.ToMain();
+                UIController.Instance.Get.ActiveWindow(WindowNames.ACHIEV_WINDOW);
+                UIController.Instance.Get.ActiveWindow(WindowNames.ITEMS_CRAFT);
+                MapData map = MapData.Instance.Get;
+                Input.PressKey(KeyCode.H);
+                run.RunUntil(() => map == null && MapData.Instance.Get.FirstCityID != 0, "main reloaded by H");
+
+                UIController.Instance.Get.ActiveWindow(WindowNames.ACHIEV_WINDOW);
+                UIController.Instance.Get.ActiveWindow(WindowNames.ITEMS_CRAFT);
+                run.Frames(1);
+                ItemCraftWindow craft = Object.FindObjectOfType<ItemCraftWindow>();
+                for (int slot = 0; slot < 3; slot++)
+                    Place(craft, 1, slot);
+                craft.TryCraft();
+                run.RunUntil(() => Sent(run, "item_upgraderandom") == 1, "random craft answered");
+                ServerController.Instance.Get.UpdateQuests();
+                run.RunUntil(() => Sent(run, "quest_update") == 1, "quests updated");
+                Assert.Equal(0, Sent(run, "item_upgrademerge"));
+                foreach (Delegate d in new Delegate[] { DataParser.OnQuestsUpdate, ItemCraftWindow.OnItemSelect, ItemCraftWindow.OnItemSlotChangeState,
+                    ItemCraftWindow.OnSlotDeact, CraftRightContainer.OnPlaceSlotPressed })
+                    Assert.DoesNotContain(d.GetInvocationList(), h => h.Target is Object o && o == null);
+                run.AssertNoErrors("104");
+            }
+        }
+
         // J82: a won league fight drops an item; the result's new-items panel counts it and its button lists the items
         // gained since the fight search cached the resources.
         [Fact]
@@ -192,7 +228,7 @@ namespace Game.Tests
 
         // J86 + J83 + J84: each won city capture queues the storyline; closing the result opens the current step, an answer
         // is rewarded and opens the next one; once the last is answered a won capture just closes. The next start shows the
-        // achievements the captures advanced; a complete one is claimed and leaves the list.
+        // achievements the captures advanced; a complete one, past its target, is claimed and leaves the list.
         [Fact]
         public void Storyline_AfterWonCaptures_ThenAchievementsClaimed()
         {
@@ -252,7 +288,7 @@ namespace Game.Tests
                 Assert.Equal(4, cards.Length);
                 AchievCard cities = cards.Single(c => Text(c, "achievName") == "Conqueror");
                 Assert.Equal("Capture 2 cities", Text(cities, "achievDescr"));
-                Assert.Equal("2 / 2", Text(cities, "progressAmount"));
+                Assert.Equal("3 / 2", Text(cities, "progressAmount"));
                 Assert.Equal("200", Text(cities, "coinReward"));
                 Assert.Equal("4", Text(cities, "gemReward"));
                 Assert.True(GameRun.Field<GameObject>(cities, "cardReward").activeSelf);

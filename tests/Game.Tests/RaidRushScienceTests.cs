@@ -161,6 +161,8 @@ namespace Game.Tests
                 cards[0].SetCard(lost.units[0]);
                 Assert.Same(MainStorage.Instance.GetHeroStorageByID(lost.units[0].unit_id).GetIco(MainStorage.HeroIcoType.MINI_TALL), cards[0].ico.sprite);
                 Assert.Equal(lost.units[0].unit_level.ToString(), cards[0].unitLevel.text);
+                cards[0].OpenHero(); // a rush unit has no profile to open
+                Assert.False(WindowObj(WindowNames.HERO_PROFILE).activeSelf);
 
                 me.Gold = 15;
                 Send(run, "rush_search", () => SC.SearchRushOpponent(SEARCH));
@@ -192,6 +194,10 @@ namespace Game.Tests
                 cards[1].SetCard(PlayerData.Instance.unitsData.playerUnits[0]);
                 cards[1].OpenHero();
                 Assert.True(WindowObj(WindowNames.HERO_PROFILE).activeSelf);
+                UIController.Instance.Get.CloseWindow();
+                cards[1].SetCard(lost.units[0]);
+                cards[1].OpenHero(); // nor does the hero the card showed before
+                Assert.False(WindowObj(WindowNames.HERO_PROFILE).activeSelf);
 
                 int myGold = me.Gold, oppGold = opp.Gold, rating = me.RushAttackerRating;
                 ServerController.OnBattleStart(BattleType.RUSH);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -105,7 +106,8 @@ namespace Game.Tests
             }
         }
 
-        // J04 + J05: the first start registers, logs in and enters main; a second start with the same GAME_DATA logs in as the same player.
+        // J04 + J05: the first start registers, logs in and enters main; a second start with the same GAME_DATA logs in as the same player,
+        // keeping the name the player has set since.
         [Fact]
         public void SignIn_RegistersOnceThenLogsInAsSamePlayer()
         {
@@ -133,6 +135,7 @@ namespace Game.Tests
                 Assert.Equal(run.Me.AuthKey, ServerController.AuthKey);
                 Assert.Equal(1, run.Log.Count(l => l.StartsWith("register\n")));
                 string firstKey = run.Me.AuthKey;
+                Assert.Equal("Player" + id, run.Me.Name);
                 run.Me.Name = "Renamed";
 
                 run.Start();
@@ -143,7 +146,8 @@ namespace Game.Tests
                 Assert.Equal(1, run.Log.Count(l => l.StartsWith("register\n")));
                 Assert.NotEqual(firstKey, run.Me.AuthKey);
                 Assert.Equal(run.Me.AuthKey, ServerController.AuthKey);
-                run.RunUntil(() => run.Me.Name == "Player" + id, "user_set_name renames the player on login");
+                run.Frames(5);
+                Assert.Equal("Renamed", run.Me.Name);
                 run.AssertNoErrors("104");
             }
         }
@@ -211,6 +215,27 @@ namespace Game.Tests
                 Assert.False(header.gameObject.activeSelf);
                 Assert.False(bg.activeSelf);
                 Assert.True(hud.activeSelf);
+                run.AssertNoErrors("104");
+            }
+        }
+
+        // J06: the quest window with a quest group that holds no quests: its card shows 0 quests, and the cards after it fill too.
+        [Fact]
+        public void QuestWindow_GroupWithoutQuests()
+        {
+            using (var run = new GameRun(dir =>
+            {
+                string path = Path.Combine(dir, "static.json");
+                JsonNode data = JsonNode.Parse(File.ReadAllText(path));
+                data["quest_groups"][0]["quests"] = new JsonArray();
+                File.WriteAllText(path, data.ToJsonString());
+            }))
+            {
+                run.ToMain();
+                UIController.Instance.Get.ActiveWindow(WindowNames.QUESTS);
+                QuestItem[] items = GameRun.Field<QuestItem[]>(Object.FindObjectOfType<QuestController>(), "questItems");
+                run.RunUntil(() => run.Log.Any(l => l.StartsWith("quest_update\n")), "quests updated");
+                Assert.All(items, q => Assert.Equal("0", GameRun.Field<QuestItem.QGInfo>(q, "qgInfo").availableQuestsCount.text));
                 run.AssertNoErrors("104");
             }
         }
