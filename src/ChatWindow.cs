@@ -68,6 +68,12 @@ public class ChatWindow : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        DataParser.OnChatUpdate -= UpdateWindow;
+        OnShowContextMenu -= ShowContextMenu;
+    }
+
     private void UpdateWindow(ServerResponces.ChatMessage[] messages, ChatType chat)
     {
         if (messages != null)

@@ -31,6 +31,10 @@ public class HeroItemSlotController : MonoBehaviour {
         DataParser.OnItemsUpdate += UpdateSlots;
     }
 
+    void OnDestroy() {
+        DataParser.OnItemsUpdate -= UpdateSlots;
+    }
+
     public void ActivateSlots(ServerResponces.Item item, bool isDeact = false) {
         curItem = item;
         for (int i = 0; i < this.placedSlots.Length; i++) {

@@ -44,6 +44,10 @@ public class HeroItemWindow : MonoBehaviour {
         DataParser.OnItemsUpdate += UpdateWindow;
 	}
 
+    void OnDestroy() {
+        DataParser.OnItemsUpdate -= UpdateWindow;
+    }
+
     void OnEnable() {
         // The filter is reset on each open, so a window that was closed filtered reopens
         // unfiltered.

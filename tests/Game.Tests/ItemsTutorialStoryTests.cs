@@ -110,7 +110,7 @@ namespace Game.Tests
             }
         }
 
-        // J81 after key H reloaded main: the old scene's craft and achievement windows have let go of the static events, so
+        // J81 after key H reloaded main: the old scene's craft, achievement, hero item and chat windows have let go of the static events, so
         // three items placed in the new craft window stay placed for a random craft, and a quest update reaches only live windows.
         [Fact]
         public void ReloadedMain_CraftAndAchievementsAnswerOnlyTheNewScene()
@@ -122,14 +122,19 @@ namespace Game.Tests
                     run.Server.AddItem(run.Me, 1);
                 run.Start();
                 run.ToMain();
-                UIController.Instance.Get.ActiveWindow(WindowNames.ACHIEV_WINDOW);
-                UIController.Instance.Get.ActiveWindow(WindowNames.ITEMS_CRAFT);
+                Action wake = () =>
+                {
+                    UIController.Instance.Get.ActiveWindow(WindowNames.ACHIEV_WINDOW);
+                    UIController.Instance.Get.OpenUnitItems(PlayerData.Instance.unitsData.GetUnit(0));
+                    UIController.Instance.Get.ActiveWindow(WindowNames.CHAT);
+                    UIController.Instance.Get.ActiveWindow(WindowNames.ITEMS_CRAFT);
+                };
+                wake();
                 MapData map = MapData.Instance.Get;
                 Input.PressKey(KeyCode.H);
                 run.RunUntil(() => map == null && MapData.Instance.Get.FirstCityID != 0, "main reloaded by H");
 
-                UIController.Instance.Get.ActiveWindow(WindowNames.ACHIEV_WINDOW);
-                UIController.Instance.Get.ActiveWindow(WindowNames.ITEMS_CRAFT);
+                wake();
                 run.Frames(1);
                 ItemCraftWindow craft = Object.FindObjectOfType<ItemCraftWindow>();
                 for (int slot = 0; slot < 3; slot++)
@@ -140,7 +145,7 @@ namespace Game.Tests
                 run.RunUntil(() => Sent(run, "quest_update") == 1, "quests updated");
                 Assert.Equal(0, Sent(run, "item_upgrademerge"));
                 foreach (Delegate d in new Delegate[] { DataParser.OnQuestsUpdate, ItemCraftWindow.OnItemSelect, ItemCraftWindow.OnItemSlotChangeState,
-                    ItemCraftWindow.OnSlotDeact, CraftRightContainer.OnPlaceSlotPressed })
+                    ItemCraftWindow.OnSlotDeact, CraftRightContainer.OnPlaceSlotPressed, DataParser.OnItemsUpdate, DataParser.OnChatUpdate, ChatWindow.OnShowContextMenu })
                     Assert.DoesNotContain(d.GetInvocationList(), h => h.Target is Object o && o == null);
                 run.AssertNoErrors("104");
             }
