@@ -34,10 +34,10 @@ public class LeagueController : MonoBehaviour {
 
             if(userTournament.phase == 1 || userTournament.phase == 2)
             {
-                int eWill = endTimerTime - TimeController.Timestamp;
+                int secondsLeft = endTimerTime - TimeController.Timestamp;
                 // Integer math on the elapsed share: a cooldown of 3600 with 900 left gives 100 -
                 // 25 = 75; phases other than 1 and 2 return 0.
-                res = 100 - (100 * eWill / tournamentCooldowns[userTournament.phase - 1]);
+                res = 100 - (100 * secondsLeft / tournamentCooldowns[userTournament.phase - 1]);
             }
             return res;
         }
@@ -156,7 +156,7 @@ public struct LeagueIcoWithName
         // The league number is made zero-based here and shifted back for the text key: division 4
         // gives leagueId 1 and the key N_League_2.
         int leagueId = LeagueController.DivisionToLeague(PlayerData.Instance.leagueDivision) - 1;
-        leagueName.text = LocalizationController.Instance.GetText("N_League_" + (leagueId + 1), new TextDecorator.TextMods[1]);
+        leagueName.text = LocalizationController.Instance.GetText("N_League_" + (leagueId + 1), TextDecorator.TextMods.TO_UPPER);
         division.text = LeagueController.DivisionToString(PlayerData.Instance.leagueDivision);
         MainSceneStorage.SetLeagueIco(PlayerData.Instance.leagueDivision, ico, WindowNames.TOURNAMENT_ALL_LEAGUES);
     }
