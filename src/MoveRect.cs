@@ -24,12 +24,12 @@ public class MoveRect : MonoBehaviour {
     /// direction.
     /// </summary>
     private void Update() {
-        int H = (int)VerticalDirection;
-        int W = (int)HorizontalDirection;
+        int verticalSign = (int)VerticalDirection;
+        int horizontalSign = (int)HorizontalDirection;
 
         Vector2 anchorPos = thisRect.anchoredPosition;
-        anchorPos.y += H * Time.deltaTime * VerticalSpeed;
-        anchorPos.x += W * Time.deltaTime * HorizontalSpeed;
+        anchorPos.y += verticalSign * Time.deltaTime * VerticalSpeed;
+        anchorPos.x += horizontalSign * Time.deltaTime * HorizontalSpeed;
         thisRect.anchoredPosition = anchorPos;
     }
 
