@@ -20,9 +20,9 @@ public class TranslateThis : MonoBehaviour, IObserver{
         string str = LocalizationController.Instance.GetText(label, modifications);
         // Works with either the UI or the world-space TextMeshPro component. It throws if neither
         // is on the object.
-        TextMeshProUGUI un = (TextMeshProUGUI)GetComponent(typeof(TextMeshProUGUI));
+        TextMeshProUGUI uiText = (TextMeshProUGUI)GetComponent(typeof(TextMeshProUGUI));
         TextMeshPro tm = (TextMeshPro)GetComponent(typeof(TextMeshPro));
-        if(un) un.text = str;
+        if(uiText) uiText.text = str;
         else if(tm) tm.text = str;
         else throw new System.Exception("Cant find text for TranslateThis" + gameObject.name);
     }
