@@ -73,14 +73,14 @@ public class LocalizationController : MonoBehaviour, IObservable {
     /// <summary>
     /// Reads only the file already saved on disk. It throws if that file has never been downloaded.
     /// </summary>
-    public void StartParseLang(Languages localizationNumber) {
-        SetCurLang(localizationNumber);
+    public void StartParseLang(Languages language) {
+        SetCurLang(language);
         ReadLocalizationFile();
     }
 
-    private void SetCurLang(Languages localizationNumber) {
-        curLang = localizationNumber;
-        PlayerPrefsController.Language = localizationNumber;
+    private void SetCurLang(Languages language) {
+        curLang = language;
+        PlayerPrefsController.Language = language;
     }
 
     public void SaveLocalizationFile(string localizationText) {
