@@ -131,18 +131,18 @@ public class StaticData : MonoBehaviour {
 	/// </summary>
 	private string ParseVersion(string staticText)
 	{
-		string versionTask = staticText.Substring(0, 25); // max for : "static_version": 000x  25 chars
+		string versionText = staticText.Substring(0, 25); // max for : "static_version": 000x  25 chars
 
-		int indexColonPos = versionTask.IndexOf(':'); //  find for :
+		int indexColonPos = versionText.IndexOf(':'); //  find for :
 
 
-		int startVersionNum = versionTask.IndexOf('"', indexColonPos + 1) + 1; // find '"'
+		int startVersionNum = versionText.IndexOf('"', indexColonPos + 1) + 1; // find '"'
 
-		int indexEndcolonPos = versionTask.IndexOf('"', startVersionNum);// find second '"'
+		int endVersionNum = versionText.IndexOf('"', startVersionNum);// find second '"'
 
-		int count = indexEndcolonPos - startVersionNum;
+		int count = endVersionNum - startVersionNum;
 
-		return versionTask.Substring(startVersionNum, count);// number of version
+		return versionText.Substring(startVersionNum, count);// number of version
 	}
 
 
@@ -168,7 +168,7 @@ public class StaticData : MonoBehaviour {
 		ParseScienceUpgrade (staticParsed.science);
 
 
-		ExtensionMethods.InvokeSafe(OnStaticParsed);
+		OnStaticParsed.InvokeSafe();
     }
 
 
@@ -666,11 +666,11 @@ public class StaticData : MonoBehaviour {
 	/// Bands must be sorted by armor_from; a value at or above the last threshold, or below the
 	/// first, gets the last band's percent.
 	/// </summary>
-	public float GetArmorPercent(int val)
+	public float GetArmorPercent(int armor)
 	{
 		for(int i = 0; i < staticParsed.units_armor.Length - 1; i++)
 		{
-			if(val >= staticParsed.units_armor[i].armor_from && val < staticParsed.units_armor[i + 1].armor_from)
+			if(armor >= staticParsed.units_armor[i].armor_from && armor < staticParsed.units_armor[i + 1].armor_from)
 			{
 				return staticParsed.units_armor[i].damage_block_percent;
 			}
