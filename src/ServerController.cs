@@ -266,10 +266,9 @@ public class ServerController : MonoBehaviour {
     void HireSearchStartCB (string m, string command) {
         if (!CheckError (m)) {
             var js = SimpleJSON.JSONNode.Parse (m);
-            var js_1 = js["user_model"];
-            dataParser.ParsePlayerData (js_1);
-            var js_2 = js["user_units_list"];
-            OnUnitHired.Invoke (dataParser.ParseUnits (js_2), js_2[0]["condition_purchase_gold"].AsInt);
+            dataParser.ParsePlayerData (js["user_model"]);
+            var unitsList = js["user_units_list"];
+            OnUnitHired.Invoke (dataParser.ParseUnits (unitsList), unitsList[0]["condition_purchase_gold"].AsInt);
 
         }
     }
@@ -540,8 +539,8 @@ public class ServerController : MonoBehaviour {
 
     #region clans
 
-    public void ClanManage (string n, string description, int join_type, int min_glory, int flagColor, int flagIco, bool isEdit) {
-        var msg = new ServerMessageBuilder (isEdit ? "clan_edit" : "clan_create").Add ("name", n).Add ("description", description).Add ("join_type", join_type).Add ("join_min_trophies", min_glory).Add ("emblem_form", flagIco).Add ("emblem_color", flagColor).Add ("country_id", ( int ) LocalizationController.curLang);
+    public void ClanManage (string name, string description, int join_type, int min_glory, int flagColor, int flagIco, bool isEdit) {
+        var msg = new ServerMessageBuilder (isEdit ? "clan_edit" : "clan_create").Add ("name", name).Add ("description", description).Add ("join_type", join_type).Add ("join_min_trophies", min_glory).Add ("emblem_form", flagIco).Add ("emblem_color", flagColor).Add ("country_id", ( int ) LocalizationController.curLang);
         StartSend (msg, EditClanCB);
     }
 
