@@ -302,10 +302,10 @@ public class HeroAI : MonoBehaviour
 
 	public void PlayAdditionalSound(float id)
 	{
-		int num = (int)id;
-		if (additionalSounds != null && num < additionalSounds.Length)
+		int index = (int)id;
+		if (additionalSounds != null && index < additionalSounds.Length)
 		{
-			audioSource.PlayOneShot(additionalSounds[num], audioSource.volume);
+			audioSource.PlayOneShot(additionalSounds[index], audioSource.volume);
 		}
 	}
 
@@ -421,21 +421,21 @@ public class HeroAI : MonoBehaviour
 					// During an action the x position follows the animated Length bone: its x over
 					// WorldLenght gives progress 0..1, scaled to Distance. E.g. bone at 2 with
 					// length 4 moves the hero half of Distance.
-					float num = Length.transform.localPosition.x / WorldLenght;
-					num = Mathf.Clamp(num, 0f, 1f);
-					float num2 = Mathf.Lerp(0f, Distance, num);
+					float progress = Length.transform.localPosition.x / WorldLenght;
+					progress = Mathf.Clamp(progress, 0f, 1f);
+					float offset = Mathf.Lerp(0f, Distance, progress);
 					// Guards a zero WorldLenght, where the division yields NaN.
-					if (float.IsNaN(num2))
+					if (float.IsNaN(offset))
 					{
-						num2 = 0f;
+						offset = 0f;
 					}
 					// A hero rotated 180 degrees faces the other way, so the offset is mirrored.
 					if (base.transform.localRotation.eulerAngles.y == 180f)
 					{
-						num2 *= -1f;
+						offset *= -1f;
 					}
 					Vector3 initPos = InitPos;
-					initPos.x += num2;
+					initPos.x += offset;
 					initPos.y = base.transform.localPosition.y;
 					base.transform.localPosition = initPos;
 				}
@@ -622,17 +622,15 @@ public class HeroAI : MonoBehaviour
 
 	public virtual void EnteringIdle(bool isAnimEnd = true)
 	{
-		bool flag = false;
 		if (inAction)
 		{
-			// flag is always false, so this sets inAction to !isAnimEnd.
-			inAction = !(flag ^ isAnimEnd);
+			inAction = !isAnimEnd;
 			ResetSorting();
 			if (AttackHighlight)
 			{
 				// After a special attack the turn passes directly to NextTurn rather than through
 				// FinishTurn.
-				BattleController.Instance.AttackHighlight = (AttackHighlight = !(flag ^ isAnimEnd));
+				BattleController.Instance.AttackHighlight = (AttackHighlight = !isAnimEnd);
 				BattleController.Instance.NextTurn();
 			}
 			else if (!isDoubleHit)
@@ -672,14 +670,14 @@ public class HeroAI : MonoBehaviour
 
 	public void DoDamage(float hitID)
 	{
-		int num = (int)hitID;
-		if (onDamageSound != null && num < onDamageSound.Length && onDamageSound[num] != null)
+		int hitIndex = (int)hitID;
+		if (onDamageSound != null && hitIndex < onDamageSound.Length && onDamageSound[hitIndex] != null)
 		{
-			audioSource.PlayOneShot(onDamageSound[num], audioSource.volume);
+			audioSource.PlayOneShot(onDamageSound[hitIndex], audioSource.volume);
 		}
-		Hit hit = HeroHits[num];
+		Hit hit = HeroHits[hitIndex];
 		// Only the basic hit (index 0) grants anger.
-		if (num == 0)
+		if (hitIndex == 0)
 		{
 			AddAnger();
 		}
@@ -713,35 +711,35 @@ public class HeroAI : MonoBehaviour
 		}
 		SetOnHitEffect(hit.ID);
 		yield return new WaitForSeconds(hit.Delay);
-		float num = CurrentTarget.ProcessHit(this, hit, DamageType);
-		Debug.Log("Damage dealt: " + num);
-		if (num > 0f && hit.LifeSteal > 0f)
+		float damageDealt = CurrentTarget.ProcessHit(this, hit, DamageType);
+		Debug.Log("Damage dealt: " + damageDealt);
+		if (damageDealt > 0f && hit.LifeSteal > 0f)
 		{
-			GetLifesteal(num, hit.LifeSteal);
+			GetLifesteal(damageDealt, hit.LifeSteal);
 		}
 		LogController.Log(hit.DoubleHitChance, LogController.LogType.Info);
 		unitBuffs.UpdateArray();
 		UnitPanel.Instance.UpdateCardStat(this);
 		BattleController.BattleDataInfo teamHitInfo = new BattleController.BattleDataInfo();
-		teamHitInfo.DamageDone = (int)num;
+		teamHitInfo.DamageDone = (int)damageDealt;
 		BattleController.Instance.UpdateData(TeamID, teamHitInfo);
 	}
 
 	private void DoRandomTargetDamage(Hit hit)
 	{
 		CurrentTarget = BattleController.Instance.GetRandomTarget(TeamID);
-		if (!(CurrentTarget == null))
+		if (CurrentTarget != null)
 		{
 			if (!AttackHighlight)
 			{
 				AddAnger(35);
 			}
 			BattleController.Instance.AddFocus(TeamID, 15);
-			float num = CurrentTarget.ProcessHit(this, hit, DamageType);
-			Debug.Log("Damage dealt: " + num);
-			if (hit.LifeSteal > 0f && num > 0f)
+			float damageDealt = CurrentTarget.ProcessHit(this, hit, DamageType);
+			Debug.Log("Damage dealt: " + damageDealt);
+			if (hit.LifeSteal > 0f && damageDealt > 0f)
 			{
-				GetLifesteal(num, hit.LifeSteal);
+				GetLifesteal(damageDealt, hit.LifeSteal);
 			}
 			UnitPanel.Instance.UpdateCardStat(this);
 		}
@@ -759,13 +757,13 @@ public class HeroAI : MonoBehaviour
 	public void GetLifesteal(float DamageDealt, float LifestealPrecent)
 	{
 		// Truncated to a whole number, e.g. 57 damage at 0.1 heals 5.
-		float num = (int)(DamageDealt * LifestealPrecent);
-		Health += num;
+		float healed = (int)(DamageDealt * LifestealPrecent);
+		Health += healed;
 		if (Health > RefHealth)
 		{
 			Health = RefHealth;
 		}
-		StatInfoPanel.Instance.CreateStat(StatType.Lifesteal, (int)num, LevelInfo.Instance.Root.InverseTransformPoint(LifestealPivot.position), null);
+		StatInfoPanel.Instance.CreateStat(StatType.Lifesteal, (int)healed, LevelInfo.Instance.Root.InverseTransformPoint(LifestealPivot.position), null);
 	}
 
 	public void DoArealDamage(Hit hit)
@@ -784,8 +782,8 @@ public class HeroAI : MonoBehaviour
 	public float ProcessHit(HeroAI source, Hit hit, HeroDamageType damageType, bool InstantDeath = true)
 	{
 		StatInfoPanel.HitStat hitStat = new StatInfoPanel.HitStat();
-		float num = 0f;
-		float num2 = 0f;
+		float damage = 0f;
+		float heal = 0f;
 		float health = Health;
 		HitBuff curUnitBuff = unitBuffs.GetCurUnitBuff();
 		// A dead target takes nothing but re-checks whether the battle has ended.
@@ -797,8 +795,8 @@ public class HeroAI : MonoBehaviour
 		// Only the basic hit can be dodged; skills always land.
 		if (hit.ID == 0)
 		{
-			float num3 = UnityEngine.Random.Range(0, 100);
-			if (num3 < HeroDef.DodgeChance)
+			float dodgeRoll = UnityEngine.Random.Range(0, 100);
+			if (dodgeRoll < HeroDef.DodgeChance)
 			{
 				StatInfoPanel.Instance.CreateStat(StatType.Dodge, 0, base.transform.localPosition + new Vector3(0f, 4f, 0f), null);
 				return 0f;
@@ -806,54 +804,54 @@ public class HeroAI : MonoBehaviour
 		}
 		if (hit.Damage > 0f)
 		{
-			float num4 = hit.Damage * source.unitBuffs.GetCurUnitBuff().plusDamage;
+			float buffedDamage = hit.Damage * source.unitBuffs.GetCurUnitBuff().plusDamage;
 			// plusDamage acts as a multiplier; a zero result falls back to raw damage so an empty
 			// buff does not cancel the hit.
-			num = ((num4 == 0f) ? hit.Damage : num4);
+			damage = ((buffedDamage == 0f) ? hit.Damage : buffedDamage);
 			if (hit.CritChance > 0f && hit.CritChance >= UnityEngine.Random.Range(0, 100))
 			{
 				// CritDamage is a bonus fraction: 100 damage with 0.5 becomes 150.
-				num += num * hit.CritDamage;
+				damage += damage * hit.CritDamage;
 				hitStat.isCrit = true;
 			}
-			float num5 = 0f;
+			float blocked = 0f;
 			if (HeroDef.DamageBlock > 0f)
 			{
 				if (hit.Damage >= HeroDef.DamageBlock)
 				{
-					num5 += HeroDef.DamageBlock;
+					blocked += HeroDef.DamageBlock;
 				}
 				else
 				{
-					num5 = hit.Damage;
+					blocked = hit.Damage;
 				}
 			}
 			if (HeroDef.DamageBlockPrecent > 0f)
 			{
-				num5 += hit.Damage * HeroDef.DamageBlockPrecent;
+				blocked += hit.Damage * HeroDef.DamageBlockPrecent;
 			}
-			num -= num5;
-			num = HeroDef.ApplyArmor(damageType, num, curUnitBuff);
+			damage -= blocked;
+			damage = HeroDef.ApplyArmor(damageType, damage, curUnitBuff);
 			// Adds up to plus or minus 1% noise of base damage, e.g. 200 base varies by up to 2.
-			float num6 = hit.Damage * 0.01f;
-			num += UnityEngine.Random.Range(0f - num6, num6);
-			if (num < 0f)
+			float damageNoise = hit.Damage * 0.01f;
+			damage += UnityEngine.Random.Range(-damageNoise, damageNoise);
+			if (damage < 0f)
 			{
-				num = 0f;
+				damage = 0f;
 			}
-			hitStat.damage = num;
-			Health -= num;
+			hitStat.damage = damage;
+			Health -= damage;
 		}
 		if (hit.Heal > 0f)
 		{
 			// Non-damage-based heal is a fraction of max health: 0.2 on 500 heals 100.
-			float num7 = (!hit.isDamageBaseHeal) ? (RefHealth * hit.Heal) : hit.Heal;
-			num2 += num7;
-			float num8 = num7 * 0.01f;
-			num2 += UnityEngine.Random.Range(0f - num8, num8);
-			Health += num2;
+			float baseHeal = (!hit.isDamageBaseHeal) ? (RefHealth * hit.Heal) : hit.Heal;
+			heal += baseHeal;
+			float healNoise = baseHeal * 0.01f;
+			heal += UnityEngine.Random.Range(-healNoise, healNoise);
+			Health += heal;
 			Health = Mathf.Min(Health, RefHealth);
-			hitStat.heal = num2;
+			hitStat.heal = heal;
 		}
 		if (hit.SkillBuff != null)
 		{
@@ -874,11 +872,11 @@ public class HeroAI : MonoBehaviour
 			BattleController.Instance.GetTeam(TeamID, false).InstantHeroTurn = this;
 			TurnValue--;
 		}
-		if (num > 0f)
+		if (damage > 0f)
 		{
 			GlowEffect(Color.red, 0.25f);
 		}
-		float damageDone = num;
+		float damageDone = damage;
 		// Team damage counts only health actually lost, e.g. 80 damage on 30 health records 30.
 		if (damageDone > health)
 		{
@@ -888,7 +886,7 @@ public class HeroAI : MonoBehaviour
 		if (Health <= 0f)
 		{
 		}
-		else if (num > 0f)
+		else if (damage > 0f)
 		{
 			AddAnger();
 			animator.Play("Hit", 0, 0f);
@@ -899,7 +897,7 @@ public class HeroAI : MonoBehaviour
 		}
 		UnitPanel.Instance.UpdateCardStat(this);
 		StatInfoPanel.Instance.ShowStat(base.transform.localPosition, hitStat, damageType, 4f);
-		return num;
+		return damage;
 	}
 
 	public void GlowEffect(Color color, float Duration)
@@ -969,12 +967,12 @@ public class HeroAI : MonoBehaviour
 	public void UpdatePos(Vector3 pos)
 	{
 		// Side sign: heroes left of centre step by -5, right by +5, as the line shifts.
-		float num = (InitPos.x < 0f) ? -1f : 1f;
+		float side = (InitPos.x < 0f) ? -1f : 1f;
 		if (!inAction)
 		{
 			if (Mathf.Abs(InitPos.x) > Mathf.Abs(pos.x))
 			{
-				Distance = Mathf.Abs(InitPos.x - 5f * num - base.transform.localPosition.x);
+				Distance = Mathf.Abs(InitPos.x - 5f * side - base.transform.localPosition.x);
 				Debug.Log(Distance);
 				inAction = true;
 				animator.Play("Move", 0, 0f);
@@ -982,7 +980,7 @@ public class HeroAI : MonoBehaviour
 		}
 		else
 		{
-			InitPos.x -= 5f * num;
+			InitPos.x -= 5f * side;
 		}
 	}
 
@@ -998,7 +996,7 @@ public class HeroAI : MonoBehaviour
 
 	public void SetOnHitEffect(int HitID)
 	{
-		GameObject gameObject = null;
+		GameObject effect = null;
 		MeshRenderer meshRenderer = null;
 		if (HitID < HeroHits.Count)
 		{
@@ -1020,21 +1018,21 @@ public class HeroAI : MonoBehaviour
 				if (HeroHits[HitID].onHitEffect.Type == Hit.OnHitEffect.OnHitEffectType.Bone)
 				{
 					HeroHits[HitID].onHitEffect.Effect.transform.position = CurrentTarget.transform.position;
-					gameObject = HeroHits[HitID].onHitEffect.Effect;
+					effect = HeroHits[HitID].onHitEffect.Effect;
 					meshRenderer = HeroHits[HitID].onHitEffect.Mesh;
 				}
 				else
 				{
-					gameObject = UnityEngine.Object.Instantiate(HeroHits[HitID].onHitEffect.Effect, BattleController.Instance.HeroesRoot);
-					gameObject.SetActive(value: true);
+					effect = UnityEngine.Object.Instantiate(HeroHits[HitID].onHitEffect.Effect, BattleController.Instance.HeroesRoot);
+					effect.SetActive(value: true);
 					Debug.Log(CurrentTarget);
-					gameObject.transform.position = CurrentTarget.transform.position;
-					meshRenderer = gameObject.GetComponent<MeshRenderer>();
-					Vector3 zero = Vector3.zero;
+					effect.transform.position = CurrentTarget.transform.position;
+					meshRenderer = effect.GetComponent<MeshRenderer>();
+					Vector3 rotation = Vector3.zero;
 					// Effects spawned for team 1 face forward; others are flipped to face the
 					// opposite side.
-					zero.y = ((TeamID != 1) ? 180 : 0);
-					gameObject.transform.rotation = Quaternion.Euler(zero);
+					rotation.y = ((TeamID != 1) ? 180 : 0);
+					effect.transform.rotation = Quaternion.Euler(rotation);
 				}
 			}
 		}
@@ -1048,18 +1046,18 @@ public class HeroAI : MonoBehaviour
 	{
 		if (HitID < HeroHits.Count)
 		{
-			if (!(HeroHits[HitID].Projectile != null))
+			if (HeroHits[HitID].Projectile == null)
 			{
 				return;
 			}
 			if (CurrentTarget != null)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(HeroHits[HitID].Projectile, null);
-				gameObject.SetActive(value: true);
-				Projectile component = gameObject.GetComponent<Projectile>();
+				GameObject projectileObject = UnityEngine.Object.Instantiate(HeroHits[HitID].Projectile, null);
+				projectileObject.SetActive(value: true);
+				Projectile projectile = projectileObject.GetComponent<Projectile>();
 				// The projectile draws just above the target so it reads as in front.
 				Sorting sorting = new Sorting("Foreground", CurrentTarget.sortingOrder + 2);
-				component.Initialize(Weapon.transform.position, CurrentTarget.Pivot.transform.position + Vector3.up, sorting);
+				projectile.Initialize(Weapon.transform.position, CurrentTarget.Pivot.transform.position + Vector3.up, sorting);
 			}
 			else
 			{
