@@ -350,11 +350,11 @@ public class BattleController : MonoBehaviour
             }
 
             int SpotIndex = BestSpot[UnityEngine.Random.Range(0, BestSpot.Count)];
-            HeroAI hero_ = SpawnHero(null, Team, SpotIndex, hero, true, CurrentStage - 1);
+            HeroAI spawnedHero = SpawnHero(null, Team, SpotIndex, hero, true, CurrentStage - 1);
 
-            BattleInterface.Instance.UpdateHealthBar(hero_.TeamID);
+            BattleInterface.Instance.UpdateHealthBar(spawnedHero.TeamID);
             // adding the new hero to the queue: SpawnHero appended it, and it moves to its place
-            TeamHeroes.Remove(hero_);
+            TeamHeroes.Remove(spawnedHero);
             int MaxVal = 0;
             int ValInd = 0;
             // The new hero is inserted before the last hero holding the highest TurnValue and
@@ -369,13 +369,13 @@ public class BattleController : MonoBehaviour
                 }
             }
 
-            TeamHeroes.Insert(ValInd, hero_);
-            hero_.TurnValue = MaxVal;
+            TeamHeroes.Insert(ValInd, spawnedHero);
+            spawnedHero.TurnValue = MaxVal;
 
             // LineIndex here is the column (Index % 3), whereas SpawnHero stores Depth in
             // LineIndex.
-            hero_.LineIndex = SpotIndex % 3;
-            hero_.LineID = Offset;
+            spawnedHero.LineIndex = SpotIndex % 3;
+            spawnedHero.LineID = Offset;
         }
     }
     #endregion
@@ -418,9 +418,9 @@ public class BattleController : MonoBehaviour
             return;
         }
 
-        HeroAI heroAI_ = teamData.GetRandomHero();
-        if (heroAI_.CurrentTarget != null)
-            if (heroAI_.CurrentTarget.inAction)
+        HeroAI nextHero = teamData.GetRandomHero();
+        if (nextHero.CurrentTarget != null)
+            if (nextHero.CurrentTarget.inAction)
                 return;
 
         if (SpecialAttack.IsHaveAttack)
@@ -430,17 +430,17 @@ public class BattleController : MonoBehaviour
         }
 
         // This minimum is computed but not used. The active hero is the random pick above.
-        int val = int.MaxValue;
+        int minTurnValue = int.MaxValue;
 
         for (int i = 0; i < teamData.teamHeroes.Count; i++)
         {
             HeroAI Hero = teamData.teamHeroes[i];
-            if (Hero.TurnValue < val)
+            if (Hero.TurnValue < minTurnValue)
             {
-                val = Hero.TurnValue;
+                minTurnValue = Hero.TurnValue;
             }
         }
-        ActiveHero = heroAI_;
+        ActiveHero = nextHero;
 
         // A dead hero only has its TurnValue bumped before the call recurses. Without that bump,
         // the same hero could be picked again.
@@ -710,12 +710,12 @@ public class BattleController : MonoBehaviour
 
     public HeroAI SpawnHeroAtRandomPos(Unit unitModel, int Team, GameObject hero, bool isReinforcement = false, int stage = 0, bool isClone = false)
     {
-        HeroAI HeroAI_ = null;
-        HeroAI heroAI = hero.GetComponent<HeroAI>();
+        HeroAI spawnedHero = null;
+        HeroAI prefabHero = hero.GetComponent<HeroAI>();
         bool randomPos = isClone;
         // This retries with new random positions until SpawnHero finds a free spot; a taken fixed
         // position falls back to random ones. With no room for this hero's footprint it gives null.
-        while (HeroAI_ == null && GetTeam(Team).heroesGrid.HasEmpty(heroAI.WidthX, heroAI.WidthY))
+        while (spawnedHero == null && GetTeam(Team).heroesGrid.HasEmpty(prefabHero.WidthX, prefabHero.WidthY))
         {
             Vector2 pos = GetUnitPos(randomPos ? null : unitModel);
             randomPos = true;
@@ -723,10 +723,10 @@ public class BattleController : MonoBehaviour
             // 3, so the index falls between 0 and 8.
             int GridIndex = (3 * (int)pos.x) - (int)pos.y;
 
-            HeroAI_ = SpawnHero(unitModel, Team, GridIndex, hero, isReinforcement, stage, isClone);
+            spawnedHero = SpawnHero(unitModel, Team, GridIndex, hero, isReinforcement, stage, isClone);
         }
 
-        return HeroAI_;
+        return spawnedHero;
     }
 
     public HeroAI SpawnHero(Unit unitModel, int Team, int Index, GameObject hero, bool isReinforcement = false, int stage = 0, bool isClone = false)
@@ -740,9 +740,9 @@ public class BattleController : MonoBehaviour
 
         int dir = Team == 1 ? -1 : 1;
 
-        HeroAI heroAI_ = hero.GetComponent<HeroAI>();
-        int targetHeroSizeX = heroAI_.WidthX;
-        int targetHeroSizeY = heroAI_.WidthY;
+        HeroAI prefabHero = hero.GetComponent<HeroAI>();
+        int targetHeroSizeX = prefabHero.WidthX;
+        int targetHeroSizeY = prefabHero.WidthY;
 
 
         if (!teamData.heroesGrid.IsSpotIsFree(Index, targetHeroSizeX, targetHeroSizeY))
@@ -803,69 +803,69 @@ public class BattleController : MonoBehaviour
         // with Offset 3 gives 500+50-10=540.
         int sortingOrder = 500 + Depth * 50 + (1 - Offset) * 5;
 
-        HeroAI HeroAI_ = CreatedHeroInScene.GetComponent<HeroAI>();
-        HeroAI_.isClone = isClone;
+        HeroAI spawnedHero = CreatedHeroInScene.GetComponent<HeroAI>();
+        spawnedHero.isClone = isClone;
         if (unitModel == null)
         {
             HeroAI heroAI = hero.GetComponent<HeroAI>();
             if (isClone)
             {
-                HeroAI_.Health = heroAI.Health;
+                spawnedHero.Health = heroAI.Health;
             }
         }
         else
         {
-            HeroAI_.InitUnit(unitModel);
+            spawnedHero.InitUnit(unitModel);
         }
 
-        HeroAI_.sortingOrder = sortingOrder;
+        spawnedHero.sortingOrder = sortingOrder;
 
-        HeroAI_.GridIndex = Index;
+        spawnedHero.GridIndex = Index;
 
-        if (HeroAI_.splitParts.Count > 0)
+        if (spawnedHero.splitParts.Count > 0)
         {
-            for (int i = 0; i < HeroAI_.splitParts.Count; i++)
+            for (int i = 0; i < spawnedHero.splitParts.Count; i++)
             {
                 // Each renderer gets its own material instances, so per-hero material changes do
                 // not spread to every hero that shares the prefab material.
-                Material[] mats = HeroAI_.splitParts[i].mesh.materials;
+                Material[] mats = spawnedHero.splitParts[i].mesh.materials;
                 for (int j = 0; j < mats.Length; j++)
                 {
                     mats[j] = BattleRendering.CreateMaterialInstance(mats[j]);
                 }
-                HeroAI_.splitParts[i].mesh.materials = mats;
-                SetMeshSortingOrder(HeroAI_.splitParts[i], "Foreground", sortingOrder);
+                spawnedHero.splitParts[i].mesh.materials = mats;
+                SetMeshSortingOrder(spawnedHero.splitParts[i], "Foreground", sortingOrder);
             }
         }
         else
         {
-            Material[] mats = HeroAI_.thisMesh.materials;
+            Material[] mats = spawnedHero.thisMesh.materials;
             for (int i = 0; i < mats.Length; i++)
             {
                 mats[i] = BattleRendering.CreateMaterialInstance(mats[i]);
             }
-            HeroAI_.thisMesh.materials = mats;
-            SetMeshSortingOrder(HeroAI_.thisMesh, "Foreground", sortingOrder);
+            spawnedHero.thisMesh.materials = mats;
+            SetMeshSortingOrder(spawnedHero.thisMesh, "Foreground", sortingOrder);
         }
 
-        HeroAI_.TeamID = Team;
-        HeroAI_.ID = Index;
+        spawnedHero.TeamID = Team;
+        spawnedHero.ID = Index;
         // A hero without a unit model (a reinforcement) keeps the prefab's HeroID.
         if (unitModel != null)
         {
-            HeroAI_.HeroID = unitModel.unitID;
+            spawnedHero.HeroID = unitModel.unitID;
         }
-        HeroAI_.Focus = UnityEngine.Random.Range(0, 100);
-        HeroAI_.InitY = CreatedHeroInScene.transform.position.y;
+        spawnedHero.Focus = UnityEngine.Random.Range(0, 100);
+        spawnedHero.InitY = CreatedHeroInScene.transform.position.y;
 
         // TeamLine is indexed by Offset - 1, so Offset must stay between 1 and 3. The slot must
         // already hold a Line, because AddHero is called on it without a null check.
-        teamData.TeamLine[Offset - 1].AddHero(HeroAI_);
-        HeroAI_.LineIndex = Depth;
-        HeroAI_.LineID = Offset;
+        teamData.TeamLine[Offset - 1].AddHero(spawnedHero);
+        spawnedHero.LineIndex = Depth;
+        spawnedHero.LineID = Offset;
 
         HeroEntitiesCounter++;
-        HeroAI_.DynamicID = HeroEntitiesCounter;
+        spawnedHero.DynamicID = HeroEntitiesCounter;
 
         if (isReinforcement)
         {
@@ -877,21 +877,21 @@ public class BattleController : MonoBehaviour
             // offset gives 2.5 seconds.
             float TimeFactor = Distance / 10;
 
-            HeroAI_.isReady = false;
-            HeroAI_.MoveToPoint(tePos, TimeFactor, 0);
+            spawnedHero.isReady = false;
+            spawnedHero.MoveToPoint(tePos, TimeFactor, 0);
         }
-        GetTeam(Team).AddHero(HeroAI_);
+        GetTeam(Team).AddHero(spawnedHero);
 
-        UnitPanel.Instance.CreateCard(HeroAI_);
+        UnitPanel.Instance.CreateCard(spawnedHero);
 
-        AllHeroes.Add(HeroAI_);
+        AllHeroes.Add(spawnedHero);
         // The cells are marked occupied only after every other setup step. Nothing here releases
         // them, so a failure earlier in this method leaves the cells free.
         teamData.heroesGrid.UpdateGridState(false, Index, targetHeroSizeX, targetHeroSizeY);
 
-        HeroAI_.Sign = (Team == 1) ? 1 : -1;
-        HeroAI_.invSign = HeroAI_.Sign * -1;
-        return HeroAI_;
+        spawnedHero.Sign = (Team == 1) ? 1 : -1;
+        spawnedHero.invSign = spawnedHero.Sign * -1;
+        return spawnedHero;
     }
 
     public void SetMeshSortingOrder(HeroAI.SkeletonObjectPart mesh, string sortingLayerName, int sortingOrder)
@@ -1051,12 +1051,12 @@ public class BattleController : MonoBehaviour
 
     public HeroAI GetRandomTarget(int TeamID)
     {
-        List<HeroAI> Diest = GetTeam((TeamID == 1) ? 2 : 1).teamHeroes;
+        List<HeroAI> enemies = GetTeam((TeamID == 1) ? 2 : 1).teamHeroes;
 
-        if (Diest.Count > 0)
+        if (enemies.Count > 0)
         {
-            int fNum = Random.Range(0, Diest.Count);
-            return Diest[fNum];
+            int index = Random.Range(0, enemies.Count);
+            return enemies[index];
         }
         return null;
     }
@@ -1119,22 +1119,22 @@ public class BattleController : MonoBehaviour
 
     public HeroAI GetRandomTarget(int TeamID, HeroAI refHero, bool includingSelf = false)
     {
-        List<HeroAI> Diest = GetTeam((TeamID == 1) ? 2 : 1).teamHeroes;
+        List<HeroAI> enemies = GetTeam((TeamID == 1) ? 2 : 1).teamHeroes;
 
         HeroAI returnObj = null;
 
-        if (Diest.Count > 0)
+        if (enemies.Count > 0)
         {
-            int fNum = Random.Range(0, Diest.Count);
-            returnObj = Diest[fNum];
+            int index = Random.Range(0, enemies.Count);
+            returnObj = enemies[index];
 
             if(!includingSelf)
             {
                 // When the only candidate is refHero itself, this loop never ends.
                 while (returnObj.GetInstanceID() == refHero.GetInstanceID())
                 {
-                    int secondFNum = Random.Range(0, Diest.Count);
-                    returnObj = Diest[secondFNum];
+                    int nextIndex = Random.Range(0, enemies.Count);
+                    returnObj = enemies[nextIndex];
                 }
             }
         }
