@@ -40,21 +40,21 @@ public class Cowboy : HeroAI {
     public void InitializeLinearProjectile() {
 
         Debug.Log("InitializeLinearProjectile");
-        var d = (CurrentTarget.Pivot.transform.position - Pivot.position);
-        var f = d.normalized;
+        var toTarget = (CurrentTarget.Pivot.transform.position - Pivot.position);
+        var direction = toTarget.normalized;
 
         float len = Vector3.Distance(CurrentTarget.transform.position, Pivot.position);
 
         // The shot is tilted 20 degrees past the direct angle to the target: clockwise for a target
         // to the right, counter-clockwise for one to the left.
-        ProjectileOverrider.rotation = Quaternion.Euler(new Vector3(0, 0, (Vector2.Angle(Vector2.up, f) + 20) * -Mathf.Sign(f.x)));
+        ProjectileOverrider.rotation = Quaternion.Euler(new Vector3(0, 0, (Vector2.Angle(Vector2.up, direction) + 20) * -Mathf.Sign(direction.x)));
 
 
-        var s = Vector3.one;
+        var scale = Vector3.one;
         // The projectile is stretched along y to span the distance, for example 24 units gives a y
         // scale of 2.
-        s.y = len / 12f;
-        ProjectileOverrider.localScale = s;
+        scale.y = len / 12f;
+        ProjectileOverrider.localScale = scale;
     }
 
     #region ulti

@@ -36,9 +36,9 @@ public class Dwarf : HeroAI
     public override void Attack(HeroAI target)
     {
         base.Attack(target);
-        var s = TeamID == 1 ? -1 : 1;
+        var sign = TeamID == 1 ? -1 : 1;
         // The jump point sits 5 units from the target on the side facing this hero's team.
-        JumpTransform.transform.position = CurrentTarget.transform.position - Vector3.left * 5 * s;
+        JumpTransform.transform.position = CurrentTarget.transform.position - Vector3.left * 5 * sign;
     }
 
 
@@ -65,19 +65,19 @@ public class Dwarf : HeroAI
 
         MaceTransform.position = CurrentTarget.transform.position + Vector3.up * 3;
 
-        var p = CurrentTarget.transform.position - transform.position;
+        var jumpPos = CurrentTarget.transform.position - transform.position;
         // A target closer than 2 units keeps only the vertical offset; otherwise the jump lands 10
         // units short of the target.
-        if (p.magnitude < 2)
+        if (jumpPos.magnitude < 2)
         {
-            p.x = 0;
+            jumpPos.x = 0;
         }
         else
         {
-            p = CurrentTarget.transform.position - Vector3.left * 10 * invSign;
+            jumpPos = CurrentTarget.transform.position - Vector3.left * 10 * invSign;
         }
 
-        JumpTransform.transform.position = p;
+        JumpTransform.transform.position = jumpPos;
     }
 
 
@@ -89,22 +89,22 @@ public class Dwarf : HeroAI
     {
         Debug.Log(hitID);
         // hitID arrives as a float and is truncated to pick a HeroHits index.
-        var ha = HeroHits[(int)hitID];
-        var t = BattleController.Instance.GetTeam(TeamID, true);
-        List<HeroAI> targets = t.teamHeroes;
+        var hit = HeroHits[(int)hitID];
+        var enemyTeam = BattleController.Instance.GetTeam(TeamID, true);
+        List<HeroAI> targets = enemyTeam.teamHeroes;
         // The other targets take half of a copy; the main target keeps the full hit.
-        Hit h = ha.Copy();
-        h.Damage = h.Damage / 2;
+        Hit arealHit = hit.Copy();
+        arealHit.Damage = arealHit.Damage / 2;
         if (CurrentTarget != null)
         {
-            CurrentTarget.ProcessHit(this, ha, DamageType);
+            CurrentTarget.ProcessHit(this, hit, DamageType);
         }
-        foreach (var s in targets)
+        foreach (var target in targets)
         {
             // With no current target every hero of the team takes the halved hit.
-            if (s != null && s != CurrentTarget)
+            if (target != null && target != CurrentTarget)
             {
-                s.ProcessHit(this, h, DamageType);
+                target.ProcessHit(this, arealHit, DamageType);
             }
         }
     }

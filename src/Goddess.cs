@@ -81,10 +81,10 @@ public class Goddess : HeroAI
         if (deadheroes.Count > 0)
         {
             // Random.Range with int bounds excludes the upper bound, so every index is valid.
-            int r = UnityEngine.Random.Range(0, deadheroes.Count);
+            int index = UnityEngine.Random.Range(0, deadheroes.Count);
 
-            var hero = deadheroes[r];
-            var he = BattleController.Instance.SpawnHero(
+            var hero = deadheroes[index];
+            var revived = BattleController.Instance.SpawnHero(
                 hero.Value.unitData,
                 TeamID,
                 hero.Key,
@@ -93,40 +93,40 @@ public class Goddess : HeroAI
                 BattleController.Instance.CurrentStage - 1);
             // A revived hero gets back a share of its reference health, for example 0.5 gives
             // half.
-            he.Health = he.RefHealth * UltimateAttackData.Damage;
-            UnitPanel.Instance.UpdateCardStat(he);
+            revived.Health = revived.RefHealth * UltimateAttackData.Damage;
+            UnitPanel.Instance.UpdateCardStat(revived);
             // The entry and gravestone are removed only after spawning, so both keep the same key.
             deadheroes.Remove(hero);
-            CurrentTarget = he;
+            CurrentTarget = revived;
 
-            var gs = team.gravestones;
-            var g = gs[hero.Key];
-            gs.Remove(hero.Key);
+            var gravestones = team.gravestones;
+            var gravestone = gravestones[hero.Key];
+            gravestones.Remove(hero.Key);
 
             // The gravestone fades to transparent over 1.5 seconds and is destroyed after 2, once
             // the fade is done.
-            BattleRendering.ChangeMaterialProperty(g.GetComponent<MeshRenderer>().material, "_Color", new Color(1, 1, 1, 0), GoEaseType.SineInOut, 1.5f);
+            BattleRendering.ChangeMaterialProperty(gravestone.GetComponent<MeshRenderer>().material, "_Color", new Color(1, 1, 1, 0), GoEaseType.SineInOut, 1.5f);
 
-            he.GlowEffect(Color.white, 1.5f);
-            CurrentTarget = he;
-            BattleController.Instance.DestroyWithDelay(g, 2);
+            revived.GlowEffect(Color.white, 1.5f);
+            CurrentTarget = revived;
+            BattleController.Instance.DestroyWithDelay(gravestone, 2);
         }
     }
 
     public void SetAttackSorting()
     {
         // The attack parts are drawn 10 orders above the target so they show in front of it.
-        int f = CurrentTarget.sortingOrder + 10;
-        splitParts[0].sortingOrder = f;
-        splitParts[1].sortingOrder = f;
-        splitParts[4].sortingOrder = f;
+        int order = CurrentTarget.sortingOrder + 10;
+        splitParts[0].sortingOrder = order;
+        splitParts[1].sortingOrder = order;
+        splitParts[4].sortingOrder = order;
     }
 
     public void ResetAttackSorting()
     {
-        int f = sortingOrder;
-        splitParts[0].sortingOrder = f;
-        splitParts[1].sortingOrder = f;
-        splitParts[4].sortingOrder = f;
+        int order = sortingOrder;
+        splitParts[0].sortingOrder = order;
+        splitParts[1].sortingOrder = order;
+        splitParts[4].sortingOrder = order;
     }
 }

@@ -13,14 +13,14 @@ public abstract class ResultPanel : MonoBehaviour
     /// </summary>
     public bool IsCurrentRewardPanel(BattleType battleType)
     {
-        bool val = false;
+        bool isListed = false;
         for (int i = 0; i < curBattleType.Length; i++)
         {
-            val = battleType == curBattleType[i];
-            if (val)
+            isListed = battleType == curBattleType[i];
+            if (isListed)
                 break;
         }
-        gameObject.SetActive(val);
-        return val;        
+        gameObject.SetActive(isListed);
+        return isListed;        
     }
 }
