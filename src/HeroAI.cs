@@ -451,13 +451,13 @@ public class HeroAI : MonoBehaviour
 		// Death is detected here once per hero; isDead stops DeleteSelf from running again.
 		if (Health <= 0f && !isDead)
 		{
-			animator.SetBool("isDead", value: true);
+			animator.SetBool("isDead", true);
 			DeleteSelf();
 			isDead = true;
 			// A frozen animator cannot play the death clip, so the body is hidden at once.
 			if (Freezed)
 			{
-				base.gameObject.SetActive(value: false);
+				base.gameObject.SetActive(false);
 			}
 		}
 		RendererUpdates();
@@ -940,7 +940,7 @@ public class HeroAI : MonoBehaviour
 
 	public void DeactivateBody()
 	{
-		base.gameObject.SetActive(value: false);
+		base.gameObject.SetActive(false);
 	}
 
 	public void FinishTurn()
@@ -1024,7 +1024,7 @@ public class HeroAI : MonoBehaviour
 				else
 				{
 					effect = UnityEngine.Object.Instantiate(HeroHits[HitID].onHitEffect.Effect, BattleController.Instance.HeroesRoot);
-					effect.SetActive(value: true);
+					effect.SetActive(true);
 					Debug.Log(CurrentTarget);
 					effect.transform.position = CurrentTarget.transform.position;
 					meshRenderer = effect.GetComponent<MeshRenderer>();
@@ -1053,7 +1053,7 @@ public class HeroAI : MonoBehaviour
 			if (CurrentTarget != null)
 			{
 				GameObject projectileObject = UnityEngine.Object.Instantiate(HeroHits[HitID].Projectile, null);
-				projectileObject.SetActive(value: true);
+				projectileObject.SetActive(true);
 				Projectile projectile = projectileObject.GetComponent<Projectile>();
 				// The projectile draws just above the target so it reads as in front.
 				Sorting sorting = new Sorting("Foreground", CurrentTarget.sortingOrder + 2);
