@@ -780,22 +780,22 @@ public class BattleController : MonoBehaviour
             position.y = position.y + (targetHeroSizeY - 1) * 2;
         }
 
-        Vector3 tePos = position;
-        tePos.x += levelInfo.GetNextStagePosition(stage);
+        Vector3 stagePos = position;
+        stagePos.x += levelInfo.GetNextStagePosition(stage);
 
         if (isReinforcement)
         {
-            Vector3 tePos2 = tePos;
-            // Reinforcements start 25 units further out on their own side and walk to tePos.
+            Vector3 entryPos = stagePos;
+            // Reinforcements start 25 units further out on their own side and walk to stagePos.
             // isReady stays false during that walk, so they are not chosen as targets while moving
             // in.
-            tePos2.x += 25 * dir;
+            entryPos.x += 25 * dir;
 
-            CreatedHeroInScene.transform.localPosition = tePos2;
+            CreatedHeroInScene.transform.localPosition = entryPos;
         }
 
         else
-            CreatedHeroInScene.transform.localPosition = tePos;
+            CreatedHeroInScene.transform.localPosition = stagePos;
         CreatedHeroInScene.transform.rotation = Quaternion.Euler(new Vector3(0, rotationY, 0));
         CreatedHeroInScene.SetActive(true);
 
@@ -870,7 +870,7 @@ public class BattleController : MonoBehaviour
         if (isReinforcement)
         {
             Vector3 start = CreatedHeroInScene.transform.localPosition;
-            Vector3 end = tePos;
+            Vector3 end = stagePos;
 
             float Distance = Mathf.Abs(Mathf.Abs(start.x) - Mathf.Abs(end.x));
             // The walk takes 1 second per 10 units of horizontal distance, so the usual 25-unit
@@ -878,7 +878,7 @@ public class BattleController : MonoBehaviour
             float TimeFactor = Distance / 10;
 
             spawnedHero.isReady = false;
-            spawnedHero.MoveToPoint(tePos, TimeFactor, 0);
+            spawnedHero.MoveToPoint(stagePos, TimeFactor, 0);
         }
         GetTeam(Team).AddHero(spawnedHero);
 
