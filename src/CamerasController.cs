@@ -135,9 +135,9 @@ public class CamerasController : MonoBehaviour
     {
         // Centers the global camera on the first uncaptured city, 10 units back in z, keeping its
         // height.
-        Transform cam = MapData.Instance.Get.GetMapCity(MapData.Instance.Get.GetFirstUncapturedID()).transform;
-        globalCam.camera.transform.position = new Vector3(cam.position.x, 
-            globalCam.camera.transform.position.y, cam.position.z - 10f);
+        Transform city = MapData.Instance.Get.GetMapCity(MapData.Instance.Get.GetFirstUncapturedID()).transform;
+        globalCam.camera.transform.position = new Vector3(city.position.x, 
+            globalCam.camera.transform.position.y, city.position.z - 10f);
     }
 
     private void Awake()
@@ -189,11 +189,11 @@ public class CamerasController : MonoBehaviour
             scaleGesture.ScaleMultiplier == 1.0f)
             return;
 
-        // Pinching out gives a multiplier above 1, so num is negative and the camera moves down;
+        // Pinching out gives a multiplier above 1, so zoomDelta is negative and the camera moves down;
         // for example, 1.1 with zoomAmount 50 lowers the target by 5.
-        float num = 1.0f - scaleGesture.ScaleMultiplier;
+        float zoomDelta = 1.0f - scaleGesture.ScaleMultiplier;
         float totalv = maxZoom - minZoom;
-        float calculatedPos = num * zoomAmount + activeCam.camRigidbody.transform.localPosition.y;
+        float calculatedPos = zoomDelta * zoomAmount + activeCam.camRigidbody.transform.localPosition.y;
         // Moves toward the clamped height at no more than zoomSpeed units per second, so large
         // pinches are spread over several frames.
         activeCam.camRigidbody.transform.localPosition = Vector3.MoveTowards(activeCam.camRigidbody.transform.localPosition,
@@ -213,7 +213,7 @@ public class CamerasController : MonoBehaviour
 
         // Tap coordinates are in screen pixels and are cast through the active camera; only
         // colliders with an IObjectClick component respond.
-        Ray ray = activeCam.camera.ScreenPointToRay(new Vector3(tapGesture.FocusX, tapGesture.FocusY, 0)); ;
+        Ray ray = activeCam.camera.ScreenPointToRay(new Vector3(tapGesture.FocusX, tapGesture.FocusY, 0));
         RaycastHit hit;
 
         if(Physics.Raycast(ray, out hit))
