@@ -178,15 +178,15 @@ public class ClanWarWindow : MonoBehaviour
         AddUsersToArray(usersArray, ClanWarController.Instance.Get.EnemyClan.members);
         usersArray.SortArray();
         ProcessClanWarFights(usersArray, clansFights);
-        // The bar total is all members minus one, times the clan's size: with 5 and 4 members res
-        // is 9, giving totals of 8*5 = 40 and 8*4 = 32.
-        int res = ClanController.Instance.Get.userClan.members.Length + ClanWarController.Instance.Get.EnemyClan.members.Length;
+        // The bar total is all members minus one, times the clan's size: with 5 and 4 members
+        // membersTotal is 9, giving totals of 8*5 = 40 and 8*4 = 32.
+        int membersTotal = ClanController.Instance.Get.userClan.members.Length + ClanWarController.Instance.Get.EnemyClan.members.Length;
         myClanData.SetData(ClanController.Instance.Get.userClan.clanName,
             clansFights[0],
-            (res - 1) * ClanController.Instance.Get.userClan.members.Length);
+            (membersTotal - 1) * ClanController.Instance.Get.userClan.members.Length);
         otherClanData.SetData(ClanWarController.Instance.Get.EnemyClan.clanName,
             clansFights[1],
-            (res - 1) * ClanWarController.Instance.Get.EnemyClan.members.Length);
+            (membersTotal - 1) * ClanWarController.Instance.Get.EnemyClan.members.Length);
         UpdateCards(usersArray);
 
         //Счет
