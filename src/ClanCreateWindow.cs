@@ -101,10 +101,10 @@ public class ClanCreateWindow : MonoBehaviour
         // Cycles through join type values 1 to 3 and wraps at both ends, e.g. 3 forward gives 1
         // and 1 back gives 3.
         var nextType = (int)curJoinType + (isNextType ? 1 : -1);
-        if (nextType > 3)
-            nextType = 1;
-        else if (nextType < 1)
-            nextType = 3;
+        if (nextType > (int)JoinType.CLOSE)
+            nextType = (int)JoinType.OPEN;
+        else if (nextType < (int)JoinType.OPEN)
+            nextType = (int)JoinType.CLOSE;
         curJoinType = (JoinType)nextType;
 
         UpdateWindow();
